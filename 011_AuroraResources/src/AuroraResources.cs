@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using System.Windows.Serialization;
+using System.Windows.Markup;
 
 namespace Aurora.Resources
 {
