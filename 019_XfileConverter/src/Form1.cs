@@ -234,12 +234,13 @@ namespace XfileConverter
 		private void WriteXamlMeshData(XmlWriter w, Mesh mesh)
 		{
 			w.WriteStartElement("Canvas");
-			w.WriteAttributeString("xmlns", "http://schemas.microsoft.com/winfx/avalon/2005");
-			w.WriteAttributeString("xmlns:x", "http://schemas.microsoft.com/winfx/xaml/2005");
+			w.WriteAttributeString("xmlns", "http://schemas.microsoft.com/winfx/2006/xaml/presentation");
+			w.WriteAttributeString("xmlns:x", "http://schemas.microsoft.com/winfx/2006/xaml");
 			
 			w.WriteStartElement("Viewport3D");
 
-			w.WriteStartElement("Viewport3D.Models");
+			w.WriteStartElement("ModelVisual3D");
+			w.WriteStartElement("ModelVisual3D.Content");
 			w.WriteStartElement("Model3DGroup");
 			w.WriteStartElement("Model3DGroup.Children");
 			w.WriteStartElement("GeometryModel3D");
@@ -260,8 +261,9 @@ namespace XfileConverter
 			string indices = ExtractFaceData(mesh);
 			w.WriteAttributeString("TriangleIndices", indices);
 
-			// These eight end calls close the eight elements opened above, innermost
+			// These nine end calls close the nine elements opened above, innermost
 			// MeshGeometry3D first and Canvas last.
+			w.WriteEndElement();
 			w.WriteEndElement();
 			w.WriteEndElement();
 			w.WriteEndElement();
