@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Serialization;
+using System.Windows.Markup;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.IO;

@@ -1,4 +1,3 @@
-using Aurora.Tools.Render;
 using System;
 using System.Windows.Controls;
 using System.Windows;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using System.Windows.Serialization;
+using System.Windows.Markup;
 using System.Windows.Shapes;
 
 namespace Aurora.Tools.Controls

@@ -8,7 +8,7 @@ using System.Windows.Media;
 using System.Windows.Input;
 using System.Windows.Controls;
 using System.Windows.Shapes;
-using System.Windows.Serialization;
+using System.Windows.Markup;
 
 namespace Aurora.Tools.Controls {
 	/// <summary>

@@ -6,7 +6,7 @@ using System.Windows.Documents;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Media3D;
 using System.Windows.Media;
-using System.Windows.Serialization;
+using System.Windows.Markup;
 using System.Collections.Generic;
 using System.Collections;
 

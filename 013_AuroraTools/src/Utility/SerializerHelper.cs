@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using System.Windows;
-using System.Windows.Serialization;
+using System.Windows.Markup;
 using System.Windows.Controls;
 using System.IO;
 using System.Reflection;
@@ -81,7 +81,7 @@ namespace Aurora.Tools.Utility
 
             try
             {
-                sClone = System.Windows.Serialization.XamlReader.Load(stream) as DependencyObject;
+                sClone = System.Windows.Markup.XamlReader.Load(stream) as DependencyObject;
             }
             catch (Exception oEx)
             {
@@ -121,7 +121,7 @@ namespace Aurora.Tools.Utility
         public static Canvas ParseXAMLStringFromClipBoard(string XAMLstring)
         {
             // remove potentially troublesome tags
-            string sAllXaml = "<Canvas xmlns='http://schemas.microsoft.com/winfx/avalon/2005' xmlns:x='http://schemas.microsoft.com/winfx/xaml/2005'>" + XAMLstring + "</Canvas>";
+            string sAllXaml = "<Canvas xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation' xmlns:x='http://schemas.microsoft.com/winfx/2006/xaml'>" + XAMLstring + "</Canvas>";
             sAllXaml = sAllXaml.Replace("xml:space=\"preserve\"", "");
 
             // convert to stream (utf-8)
@@ -135,7 +135,7 @@ namespace Aurora.Tools.Utility
 
             try
             {
-                c = System.Windows.Serialization.XamlReader.Load(stream) as Canvas;
+                c = System.Windows.Markup.XamlReader.Load(stream) as Canvas;
             }
             catch (Exception e)
             {
@@ -156,7 +156,7 @@ namespace Aurora.Tools.Utility
             List<DependencyObject> returnList = new List<DependencyObject>();
 
             // remove potentially troublesome tags
-            string sAllXaml = "<Canvas xmlns='http://schemas.microsoft.com/winfx/avalon/2005' xmlns:x='http://schemas.microsoft.com/winfx/xaml/2005'>" + XAMLstring + "</Canvas>";
+            string sAllXaml = "<Canvas xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation' xmlns:x='http://schemas.microsoft.com/winfx/2006/xaml'>" + XAMLstring + "</Canvas>";
 
             // convert to stream (utf-8)
             UTF8Encoding enc = new UTF8Encoding();
@@ -204,7 +204,7 @@ namespace Aurora.Tools.Utility
         public static Viewport3D ParseXAMLStringFromClipBoard_3D(string XAMLstring)
         {
             // remove potentially troublesome tags
-            string sAllXaml = "<Viewport3D xmlns='http://schemas.microsoft.com/winfx/avalon/2005' xmlns:x='http://schemas.microsoft.com/winfx/xaml/2005'>" +
+            string sAllXaml = "<Viewport3D xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation' xmlns:x='http://schemas.microsoft.com/winfx/2006/xaml'>" +
                 "<Viewport3D.Models>" +
                 "<Model3DGroup>" +
                 "<Model3DGroup.Children>" +
