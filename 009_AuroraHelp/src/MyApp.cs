@@ -50,7 +50,7 @@ namespace AuroraHelp
             app.InitializeComponent();
 
             // Start running the application and return the error code.
-            return app.Run(args);
+            return app.Run();
         }
     }
 }

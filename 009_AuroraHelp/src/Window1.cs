@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Resources;
-using System.Windows.Serialization;
+using System.Windows.Markup;
 using System.Windows.Shapes;
 
 namespace AuroraHelp
