@@ -129,19 +129,19 @@ namespace Aurora.Edit3D
         /// </summary>
         protected override void OnCreateToolbarEntries()
         {
-            Button moveButton = Aurora.Common.ControlPanel.AuroraButton.CreateAuroraButton("Move", "Move3D.xaml");
+            Button moveButton = Aurora.Common.ControlPanel.AuroraButton.CreateAuroraButton("Move", "Move3D.xaml", null);
             toolbarControls.Add(moveButton);
             moveButton.Click += new RoutedEventHandler(moveButton_Click);
 
-            Button rotateButton = Aurora.Common.ControlPanel.AuroraButton.CreateAuroraButton("Rotate", "Rotate.xaml");
+            Button rotateButton = Aurora.Common.ControlPanel.AuroraButton.CreateAuroraButton("Rotate", "Rotate.xaml", null);
             toolbarControls.Add(rotateButton);
             rotateButton.Click += new RoutedEventHandler(rotateButton_Click);
 
-            Button scaleButton = Aurora.Common.ControlPanel.AuroraButton.CreateAuroraButton("Scale", "Scale.xaml");
+            Button scaleButton = Aurora.Common.ControlPanel.AuroraButton.CreateAuroraButton("Scale", "Scale.xaml", null);
             toolbarControls.Add(scaleButton);
             scaleButton.Click += new RoutedEventHandler(scaleButton_Click);
 
-            Button toolbarButton = Aurora.Common.ControlPanel.AuroraButton.CreateAuroraButton("Import", "Import.xaml");
+            Button toolbarButton = Aurora.Common.ControlPanel.AuroraButton.CreateAuroraButton("Import", "Import.xaml", null);
             toolbarControls.Add(toolbarButton);
             toolbarButton.Click += new RoutedEventHandler(importButton_Click);
         }

@@ -12,7 +12,7 @@ namespace Aurora.Edit3D.Commands
     /// </summary>
     public class PasteCommand3D : AbstractCommand3D
     {
-        private List<Visual3D> _pastedModels = new List<Visual3D>();
+        private List<Model3D> _pastedModels = new List<Model3D>();
         public PasteCommand3D()
         {
             _DisplayName = "Paste 3D Objects To Clipboard";
@@ -44,7 +44,9 @@ namespace Aurora.Edit3D.Commands
             string retStr = Clipboard.GetDataObject().GetData(typeof(String)) as String;
             Viewport3D v3dPaste = Tools.Utility.SerializerHelper.ParseXAMLStringFromClipBoard_3D(retStr);
             EditWindow3D.SelectionService.Clear();
-            foreach (var so in v3dPaste.Children)
+            // The clipboard models come back as the children of the Model3DGroup in the
+            // viewport's ModelVisual3D.
+            foreach (var so in ((v3dPaste.Children[0] as ModelVisual3D).Content as Model3DGroup).Children)
             {
                 // Objects go to whichever layer is active now.
                 EditWindow3D.AuroraDocument.AddElement(this.EditWindow3D.ActiveLayer, so, true, false);

@@ -115,6 +115,13 @@ namespace Aurora.Edit3D.Dialogs
             ModelVisual3D visual = new ModelVisual3D();
             visual.Content = group;
             m_Viewport3D.Children.Add(visual);
+
+            // The timer moves the preview camera; it stops when the dialog closes.
+            m_LastTickCount = Environment.TickCount;
+            m_RenderTimer.Tick += new EventHandler(m_RenderTimer_Tick);
+            m_RenderTimer.Interval = TimeSpan.FromMilliseconds(25);
+            m_RenderTimer.Start();
+            Closed += delegate { m_RenderTimer.Stop(); };
         }
 
         private void m_Button_Browse_Click(object sender, RoutedEventArgs e)
@@ -131,7 +138,7 @@ namespace Aurora.Edit3D.Dialogs
                 object o;
                 using (FileStream fs = File.Open(m_MeshFileName, FileMode.Open))
                 {
-                    o = System.Windows.Serialization.XamlReader.Load(fs);
+                    o = System.Windows.Markup.XamlReader.Load(fs);
                 }
                 Canvas canvas = o as Canvas;
 
@@ -140,8 +147,10 @@ namespace Aurora.Edit3D.Dialogs
                     Viewport3D vp3D = ((UIElementCollection)canvas.Children)[0] as Viewport3D;
                     if (vp3D != null)
                     {
+                        // XfileConverter writes the mesh as the first child of the Model3DGroup
+                        // that is the ModelVisual3D's Content.
                         ModelVisual3D modelVisual = vp3D.Children[0] as ModelVisual3D;
-                        GeometryModel3D meshToAdd = modelVisual.Content as GeometryModel3D;
+                        GeometryModel3D meshToAdd = (modelVisual.Content as Model3DGroup).Children[0] as GeometryModel3D;
 
                         if (meshToAdd != null)
                         {

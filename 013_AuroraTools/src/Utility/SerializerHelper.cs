@@ -205,11 +205,11 @@ namespace Aurora.Tools.Utility
         {
             // remove potentially troublesome tags
             string sAllXaml = "<Viewport3D xmlns='http://schemas.microsoft.com/winfx/2006/xaml/presentation' xmlns:x='http://schemas.microsoft.com/winfx/2006/xaml'>" +
-                "<Viewport3D.Models>" +
+                "<ModelVisual3D><ModelVisual3D.Content>" +
                 "<Model3DGroup>" +
                 "<Model3DGroup.Children>" +
                 "<Model3DCollection>" +
-                XAMLstring + "</Model3DCollection></Model3DGroup.Children></Model3DGroup></Viewport3D.Models></Viewport3D>";
+                XAMLstring + "</Model3DCollection></Model3DGroup.Children></Model3DGroup></ModelVisual3D.Content></ModelVisual3D></Viewport3D>";
 
             sAllXaml = sAllXaml.Replace("xml:space=\"preserve\"", "");
 
