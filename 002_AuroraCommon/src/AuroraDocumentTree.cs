@@ -9,7 +9,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using System.Windows.Serialization;
+using System.Windows.Markup;
 using Aurora.Interfaces;
 using Aurora.Resources;
 using Aurora.Tools;

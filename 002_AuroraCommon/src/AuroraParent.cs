@@ -6,7 +6,7 @@ namespace Aurora.Common
     /// <summary>
     /// Adds a Dependency Property to a DependencyObject for storing the parent of that object
     /// </summary>
-    public class AuroraParent
+    public static class AuroraParent
     {
         public static readonly DependencyProperty AuroraParentProperty =
             DependencyProperty.RegisterAttached("AuroraParent", typeof(DependencyObject), typeof(AuroraParent));
@@ -30,7 +30,7 @@ namespace Aurora.Common
         /// For Visuals, the logical parent is used first and then the visual parent; the stored
         /// value is never read. For non-visual objects, only the stored value is used.
         /// </summary>
-        public static DependencyObject GetAuroraParent(DependencyObject d)
+        public static DependencyObject GetAuroraParent(this DependencyObject d)
         {
             DependencyObject returnObj = null;
 

@@ -12,5 +12,6 @@ namespace Aurora.Common
 		ItemIsEmpty = 102,
 		Failed = 1000,
 		InvalidParameters = 1001,
+		Failure_FunctionalityNotImplemented = 1002,
 	}
 }

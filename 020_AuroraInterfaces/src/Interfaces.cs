@@ -38,7 +38,7 @@ namespace Aurora.Interfaces
     /// <summary>Gives a newly created element its default values.</summary>
     public interface IAuroraDefaultService
     {
-        void PrepObject(object newObject);
+        void PrepObject(DependencyObject newObject);
     }
 
     /// <summary>The designer panel (DesignerPanel in AuroraDesigner).</summary>
@@ -266,6 +266,7 @@ namespace Aurora.Interfaces
         bool ShowGrid { get; set; }
         bool SnapToGrid { get; set; }
         bool SnapToGuides { get; set; }
+        bool ShowIcons { get; set; }
         double MinorGridLineInterval { get; set; }
         int MajorGridLineInterval { get; set; }
         Color MajorGridLineColor { get; set; }

@@ -15,6 +15,6 @@ namespace Aurora.Common.Adorners
 		/// </summary>
 		None, Undefined, Double, TopLeft, TopCenter, TopRight, RightCenter, BottomRight, BottomCenter,
 		BottomLeft, LeftCenter, Point, UpArrow, DownArrow, LeftArrow, RightArrow, RotateAnchor, RotateHandle,
-		Control, Anchored, UnAnchored, SkewVertical, SkewHorizontal, Connectable
+		Control, Anchored, UnAnchored, SkewVertical, SkewHorizontal, Connectable, ConnectableObject, Edge, LineStart, RhombousBoldGrid, RightClickable
 	};
 }

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Collections.Generic;
 
 using Aurora.Interfaces;
-using Aurora.Designer;
 using Aurora.Common.Abstracts;
 
 namespace Aurora.Common.Commands

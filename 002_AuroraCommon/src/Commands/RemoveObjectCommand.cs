@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Aurora.Common.Abstracts;
-using Aurora.Designer;
 using Aurora.Interfaces;
 
 

@@ -847,7 +847,7 @@ namespace Aurora.Common.Elements {
             if (g != null) {
                 int row = 0, col = 0;
                 double width = 0, height = 0;
-                GetGridRowColumn(g, point, ref row, ref col, ref width, ref height);
+                GetGridRowColumn(g, point, out row, out col, out width, out height);
                 SetValue(Grid.ColumnProperty, col);
                 SetValue(Grid.RowProperty, row);
             }
@@ -1632,10 +1632,10 @@ namespace Aurora.Common.Elements {
             double width = 0, height = 0;
             // Both corners are tested in grid coordinates, which is the cell offset plus the
             // margin. The width and height outputs are reused and discarded.
-            GetGridRowColumn(_auroraEditor.ActiveLayer as Grid, new Point(oldLeft + itemOffset.X, oldTop + itemOffset.Y), ref row,
-                        ref col, ref width, ref height);
+            GetGridRowColumn(_auroraEditor.ActiveLayer as Grid, new Point(oldLeft + itemOffset.X, oldTop + itemOffset.Y), out row,
+                        out col, out width, out height);
 
-            GetGridRowColumn(_auroraEditor.ActiveLayer as Grid, new Point(oldLeft + oldWidth + itemOffset.X, oldTop + oldHeight + itemOffset.Y), ref row2, ref col2, ref width, ref height);
+            GetGridRowColumn(_auroraEditor.ActiveLayer as Grid, new Point(oldLeft + oldWidth + itemOffset.X, oldTop + oldHeight + itemOffset.Y), out row2, out col2, out width, out height);
 
             if (row != (int)GetValue(Grid.RowProperty)) {
                 // The absolute top is kept before the row changes. It is then re-expressed

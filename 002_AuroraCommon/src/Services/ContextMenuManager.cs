@@ -15,7 +15,6 @@ using System.Windows.Documents.Serialization;
 using System.ComponentModel.Design.Serialization;
 using Aurora.Interfaces;
 using Aurora.Common.Commands;
-using AuroraResources;
 using Aurora.Interfaces.Services;
 
 namespace Aurora.Common.Services
