@@ -98,9 +98,9 @@ namespace Aurora.SolutionExplorer
             if (fi != null)
             {
                 DependencyProperty dp = null;
-                if (this.DPO != null)
+                if (this.d != null)
                 {
-                    dp = (DependencyProperty)fi.GetValue(this.DPO );
+                    dp = (DependencyProperty)fi.GetValue(this.d );
                 }
                 else
                 {

@@ -58,7 +58,7 @@ namespace Aurora.SolutionExplorer
 
                 // Walks up the parent chain, stopping after the editor's content canvas so
                 // resources beyond the designed document are not searched.
-                for (System.Windows.FrameworkElement parent = selectedObject as System.Windows.FrameworkElement; parent != null; parent = Aurora.Common.AuroraParent.GetAuroraParent(parent) as System.Windows.FrameworkElement)
+                for (System.Windows.FrameworkElement parent = d as System.Windows.FrameworkElement; parent != null; parent = Aurora.Common.AuroraParent.GetAuroraParent(parent) as System.Windows.FrameworkElement)
                 {
                     System.Windows.ResourceDictionary dictionary = parent.Resources;
                     if (dictionary != null)
@@ -67,7 +67,7 @@ namespace Aurora.SolutionExplorer
                         {
                             // Matching is by reference equality, so only the exact style instance
                             // stored in a dictionary yields its key.
-                            if ((((System.Windows.FrameworkElement)selectedObject).Style == dictionary[key]))
+                            if ((((System.Windows.FrameworkElement)d).Style == dictionary[key]))
                             {
                                 _textPropertyValue.Content = key.ToString();
                                 return;
@@ -112,7 +112,7 @@ namespace Aurora.SolutionExplorer
             item.Content = string.Format("{0}", "Default");
             _comboBox.Items.Add(item);   
 
-            for (System.Windows.FrameworkElement parent = selectedObject as System.Windows.FrameworkElement; parent != null; parent = Aurora.Common.AuroraParent.GetAuroraParent(parent) as System.Windows.FrameworkElement)
+            for (System.Windows.FrameworkElement parent = d as System.Windows.FrameworkElement; parent != null; parent = Aurora.Common.AuroraParent.GetAuroraParent(parent) as System.Windows.FrameworkElement)
             {
                 System.Windows.ResourceDictionary dictionary = parent.Resources;
                 if (dictionary != null)
@@ -127,7 +127,7 @@ namespace Aurora.SolutionExplorer
 
                             // Only styles whose TargetType is exactly the element's runtime type
                             // are offered; styles for base types are left out.
-                            if (style != null && style.TargetType == selectedObject.GetType())
+                            if (style != null && style.TargetType == d.GetType())
                             {
                                 ComboBoxItem item2 = new ComboBoxItem();
                                 item2.Content = string.Format("{0}", key.ToString());
@@ -136,7 +136,7 @@ namespace Aurora.SolutionExplorer
                                 item2.Tag = dictionary;
                                 _comboBox.Items.Add(item2);
 
-                                if ((((System.Windows.FrameworkElement)selectedObject).Style == dictionary[key]))
+                                if ((((System.Windows.FrameworkElement)d).Style == dictionary[key]))
                                     _comboBox.SelectedItem = item2;
                                 t++;
                             }
@@ -195,7 +195,7 @@ namespace Aurora.SolutionExplorer
                             // The style is resolved through a dynamic resource lookup by key from
                             // the element, keeping the link to the named resource.
                             System.Windows.DynamicResourceExtension resourceExtension = new System.Windows.DynamicResourceExtension(key);
-                            object style = resourceExtension.ProvideValue(selectedObject, System.Windows.FrameworkElement.StyleProperty);
+                            object style = resourceExtension.ProvideValue(null);
                             if (dictionary != null && PropertyValue != style)
                                 PropertyValue = style;
                             _textPropertyValue.Content = key;
@@ -204,8 +204,8 @@ namespace Aurora.SolutionExplorer
                         {
                             // "Default" clears the local Style value and reads back whatever style
                             // the element then resolves.
-                            AuroraDocument.ClearValueOnElement((System.Windows.FrameworkElement)selectedObject, System.Windows.FrameworkElement.StyleProperty);
-                            PropertyValue = ((System.Windows.FrameworkElement)selectedObject).GetValue(System.Windows.FrameworkElement.StyleProperty);
+                            AuroraDocument.ClearValueOnElement((System.Windows.FrameworkElement)d, System.Windows.FrameworkElement.StyleProperty);
+                            PropertyValue = ((System.Windows.FrameworkElement)d).GetValue(System.Windows.FrameworkElement.StyleProperty);
                         }
                     }
                 }

@@ -259,7 +259,7 @@ namespace Aurora.SolutionExplorer
 				{
 					bool visible = false;
 
-					if (editor.EditorType == entry.EditorType)
+					if ((editor.EditorType & entry.EditorType) != 0)
 					{
 						visible = true;
 					}

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.IO;
-using System.Windows.Serialization;
+using System.Windows.Markup;
 using System.Text;
 using Microsoft.Win32;
 using Aurora.Tools;
