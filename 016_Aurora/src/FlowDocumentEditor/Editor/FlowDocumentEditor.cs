@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 
-using Aurora.Extensions;
 using Aurora.Tools;
 using System.Windows.Controls;
-using Aurora.Toolbox;
 using System.Windows.Controls.Primitives;
 using System.Collections;
 using System.Windows.Media;
@@ -16,7 +14,6 @@ using Aurora.Interfaces;
 using Aurora.Resources;
 using Aurora.Common.ControlPanel;
 using Aurora.Common;
-using Aurora.Tools.ResourceBuilder;
 
 namespace Aurora.FlowDocumentEditor.Editor
 {
