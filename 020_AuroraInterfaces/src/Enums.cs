@@ -56,14 +56,13 @@ namespace Aurora.Interfaces
     }
 
     /// <summary>
-    /// Kinds of editor and of toolbox entry. The toolbox shows the entries whose type equals the
-    /// current editor's; the 2D editor keeps None, so the types of the entries made for it share
-    /// that value.
+    /// Kinds of editor and of toolbox entry. The toolbox shows the entries whose type is among the
+    /// current editor's flags; the 2D editor states the several types it takes.
     /// </summary>
     [Flags]
     public enum AuroraEditorType
     {
-        None = 0, Visual = None, Text = None, Graphical = None, Logical = None, Class = None, Tools = None,
+        None = 0, Visual = 64, Text = 128, Graphical = 256, Logical = 512, Class = 1024, Tools = 2048,
         Edit3D = 1, Editor3D = Edit3D,
         FlowDocumentEditor = 2,
         Geometry = 4,
