@@ -42,10 +42,20 @@ namespace Aurora.Common
 
         #region Properties
 
+        /// <summary>
+        /// Replacing the data (View Source's Apply) builds the document tree for the new root and
+        /// lowers its editable root again when the old one was lowered.
+        /// </summary>
         public XAMLDocument XAMLDocument
         {
             get { return _XAMLDocument; }
-            set { _XAMLDocument = value; }
+            set
+            {
+                _XAMLDocument = value;
+                if (_bEditableRootLowered)
+                    LowerEditableRoot();
+                BuildDocumentTree();
+            }
         }
 
         public IAuroraDesigner DesignerPanel

@@ -97,7 +97,7 @@ namespace Aurora.Designer
 				Brush brush = null;
 				string text = "";
 				ClearNextItem();
-				if (editor.GetWaitingElementInfo(out brush, out text))
+				if (editor.GetWaitingElementInfo(ref brush, ref text))
 				{
 					SetNextItem(brush, text);
 				}

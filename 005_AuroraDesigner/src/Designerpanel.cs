@@ -16,6 +16,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.ComponentModel;
 using System.Windows.Media;
+using System.Windows.Markup;
 
 using Aurora.Tools;
 using Aurora.Common;
@@ -113,7 +114,7 @@ namespace Aurora.Designer
 
 				if (Owner != null)
 				{
-					return Owner as INameScope;
+					return System.Windows.NameScope.GetNameScope(Owner);
 				}
 
 				throw new InvalidDataException("an INameScope interface is required but has not been set");
@@ -151,7 +152,7 @@ namespace Aurora.Designer
 		{get {return _EditPanel;}}
 
 		public List<Assembly> AssemblyList
-		{ get {return _AssemblyList;}}
+		{ get {return keepInMemory;}}
 		public IEditorRegistrationService EditorRegistrationService
 		{ get {return _EditorRegistrationService;}}
 		public IElementRegistrationService ElementRegistrationService
@@ -265,6 +266,7 @@ namespace Aurora.Designer
 			button.Click								+=new RoutedEventHandler(entry__ViewPreviewWindowItemClicked);
 			ControlPanel.ButtonBar.Children.Add(ControlPanel.GetControlPanelPadding());
             ControlPanel.ButtonBar.Children.Add(ControlPanel.GetControlPanelPadding());
+			_TriggerManager								= new TriggerManager(this);
 			this.Focusable								= true;
 
 			_splitter.Height							= _EditPanel.Height;
@@ -639,8 +641,11 @@ namespace Aurora.Designer
 			window.Owner						= CurrentDocument.DesignerPanel.Owner;
 			window.designerPanel				= this;
 			String fileName						= System.IO.Path.GetTempFileName();
+			// The copy for the window is no save of the document, so its unsaved changes stay marked.
+			Boolean isDirty						= CurrentDocument.IsDirty;
 			if(CurrentDocument.SaveDocument(fileName) == false)
 				return;
+			CurrentDocument.IsDirty				= isDirty;
 			System.IO.TextReader tr				= new System.IO.StreamReader(fileName);
 			String theString					= tr.ReadToEnd();
 			tr.Close();
@@ -1188,9 +1193,9 @@ namespace Aurora.Designer
 			// When no editor accepts an element that can hold children, editing moves to a child.
 			// That is the editable root for the document root, or else the first immediate child.
 			// If there is no child, the user picks a panel and it is added to the element.
-			if((newEditWindow == null) && (objectToEdit is System.Windows.Serialization.IAddChild))
+			if((newEditWindow == null) && (objectToEdit is System.Windows.Markup.IAddChild))
 			{
-				System.Windows.Serialization.IAddChild objectToEditAddChild= objectToEdit as System.Windows.Serialization.IAddChild;
+				System.Windows.Markup.IAddChild objectToEditAddChild= objectToEdit as System.Windows.Markup.IAddChild;
 				DependencyObject objectToEdit1			= null;
 				#region If the selected object is the document's root and the editable roots is not lowered then use the editfable root instead
 				if(objectToEditAddChild == _CurrentDocument.DocumentRoot && _CurrentDocument.IsEditableRootLowered == false)

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Controls;
 
-using Aurora.Resources.Traits;
 using Aurora.Services;
 using Aurora.Tools.Utility;
 
@@ -163,7 +162,7 @@ namespace Aurora.Designer
 				{
 					// A root element that is not IAddChild gives a null here, and the resulting
 					// exception is shown by the catch.
-					System.Windows.Serialization.IAddChild addChild = this.DocumentInformation.RootElement as System.Windows.Serialization.IAddChild;
+					System.Windows.Markup.IAddChild addChild = this.DocumentInformation.RootElement as System.Windows.Markup.IAddChild;
 					addChild.AddChild(this.DocumentInformation.BaseElement);
 				}
 			}

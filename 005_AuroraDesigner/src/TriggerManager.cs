@@ -62,6 +62,8 @@ namespace Aurora.Designer
         {
             _currentDocument = document;
             // A handler is attached to each new document and never detached from the previous one.
+            // The document is null once the last one closes.
+            if (_currentDocument != null)
             _currentDocument.ObjectPropertyChanged += new Aurora.Interfaces.DependencyObjectPropertyChangedEventHandler(_currentDocument_ObjectPropertyChanged);
 
             //Populate the list with available elements
@@ -176,12 +178,11 @@ namespace Aurora.Designer
         private void PopulateAvailableElementsList()
         {
             _cboAvailableObjects.Items.Clear();
-            if (_currentDocument == null) return;
+            // A root that is no FrameworkElement (a flow document) has no named elements listed.
+            if (_currentDocument == null || !(_currentDocument.DocumentRoot is FrameworkElement)) return;
 
             SortedList<string, FrameworkElement> namedList = new SortedList<string, FrameworkElement>();
 
-            // DocumentRoot must be a FrameworkElement; null reaches GetNamedItems and fails on
-            // parent.Name.
             GetNamedItems(_currentDocument.DocumentRoot as FrameworkElement, namedList);
 
             //Add elements

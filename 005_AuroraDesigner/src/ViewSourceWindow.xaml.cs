@@ -565,7 +565,7 @@ namespace Aurora.Designer
             // mainParagraph's text is written.
             FileStream fs = new FileStream(temp, FileMode.Open, FileAccess.ReadWrite);
             TextWriter w = new StreamWriter(fs);
-            w.Write(mainParagraph.Text);
+            w.Write(new TextRange(mainParagraph.ContentStart, mainParagraph.ContentEnd).Text);
             w.Close();
             fs.Close();
 
@@ -582,6 +582,8 @@ namespace Aurora.Designer
                 designerPanel.CurrentDocument.IsDirty = true;
                 // restore the old file path
                 designerPanel.CurrentDocument.FileName = filepath;
+                // Editing moves to the new root, so the design surface shows the applied source.
+                designerPanel.LaunchEditorForElement(designerPanel.CurrentDocument.EditableRoot);
             }
             catch (Exception exception)
             {

@@ -94,7 +94,7 @@ namespace Aurora.Designer
                 lbl.Content = list.Keys[i];
                 lbl.Height = 25;
                 lbl.Width = 150;
-                lbl.SetValue(Canvas.LeftProperty, (double)30);
+                lbl.SetValue(System.Windows.Controls.Canvas.LeftProperty, (double)30);
                 can.Children.Add(lbl);
 
                 li.Content = can;

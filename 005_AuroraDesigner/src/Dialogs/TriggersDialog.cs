@@ -51,6 +51,18 @@ namespace Aurora.Designer.Dialogs
             UpdateUsedTriggers();
         }
 
+        void btnRemoveTrigger_Click(object sender, RoutedEventArgs e)
+        {
+            ListBoxItem selItem = lbUsedTriggers.SelectedItem as ListBoxItem;
+
+            // With nothing selected, the click removes nothing.
+            if (selItem == null)
+                return;
+
+            Triggers.Remove(selItem.Tag as EventTrigger);
+            UpdateUsedTriggers();
+        }
+
         /// <summary>
         /// Both lists are rebuilt on every activation, so changes to Triggers made while the dialog
         /// lacked focus show when it regains it.

@@ -99,7 +99,7 @@ namespace Aurora.Designer.Themes
                         // If Load, the theme constructor or Add throws, the stream is not closed
                         // because Close sits at the end of the try block.
                         System.IO.FileStream stream = new System.IO.FileStream(fileInfo.FullName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                        System.Windows.ResourceDictionary themeResource = System.Windows.Serialization.XamlReader.Load(stream) as System.Windows.ResourceDictionary;
+                        System.Windows.ResourceDictionary themeResource = System.Windows.Markup.XamlReader.Load(stream) as System.Windows.ResourceDictionary;
                         AuroraTheme theme = new AuroraTheme(themeResource, fileInfo.Name);
                         // The key is the file name without its extension, e.g. "Dark.xaml" becomes
                         // "Dark".

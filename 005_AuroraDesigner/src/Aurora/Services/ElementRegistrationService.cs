@@ -80,7 +80,7 @@ public class ElementRegistrationService : IElementRegistrationService
 			{
 				if(entry._ApplyToDerivedTypes == true)
 				{
-					if(Utility.Functions.IsTypeOf(elementType, entry._ElementType))
+					if(Aurora.Tools.Utility.Functions.IsTypeOf(elementType, entry._ElementType))
 					{
 						// Create the instance
 						Object[] objs = { depObject };

@@ -53,6 +53,9 @@ namespace Aurora.Editor
 			// The handler must be attached before the panel joins the visual tree, so document
 			// changes raised while it loads still update the title.
 			_designer.DocumentChanged += new DocumentChangedEventHandler(_designer_DocumentChanged);
+			// Attached after the panel's own Loaded handler, which initializes it, so the file from
+			// the command line opens into a ready designer.
+			_designer.Loaded += new RoutedEventHandler(_designer_Loaded);
 			editorPanel.Children.Add(_designer);
             this.KeyUp += new KeyEventHandler(Main_KeyUp);
 
@@ -106,6 +109,17 @@ namespace Aurora.Editor
 			SetCaption("Ready");
 			Cursor = System.Windows.Input.Cursors.Arrow;
         }
+
+		/// <summary>
+		/// Opens the file passed on the command line. Nothing is opened when no file was passed or
+		/// when the panel stopped before it was initialized (its registration services are then
+		/// unset).
+		/// </summary>
+		private void _designer_Loaded(object sender, RoutedEventArgs e)
+		{
+			if (_commandLineFileToEdit != "" && _designer.EditorRegistrationService != null)
+				_designer.LoadDocument(_commandLineFileToEdit);
+		}
 
 		private void mnuAboutVelvoto_Click(object sender, RoutedEventArgs e)
 		{
