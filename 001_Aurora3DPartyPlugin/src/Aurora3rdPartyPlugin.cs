@@ -1,9 +1,6 @@
 using System;
-using Aurora.Common.Data;
-using Aurora.Common.Interfaces;
 using Aurora.Common.Abstracts;
 using Aurora.Tools;
-using Aurora.Tools.Extensions;
 using Aurora.Tools.FolderExplorer;
 using Aurora.Interfaces;
 using System.Windows;

@@ -254,6 +254,12 @@ namespace Aurora.ConnectableObjects
             // mouse point.
             SetLastPoint(pt);
         }
+        protected override void OnAttach(Point ptContentCanvas)
+        {
+            // The connector follows the shapes it joins through the document's property changes.
+            (DocumentObject as IAuroraConnector).AuroraDocument = _auroraDocument;
+            base.OnAttach(ptContentCanvas);
+        }
         protected override void OnStartDrawing(Point ptContentCanvas)
         {
             base.OnStartDrawing(ptContentCanvas);

@@ -6,18 +6,12 @@ using System.Windows.Controls;
 using System.Windows.Resources;
 using Aurora.Tools;
 using Aurora.Resources;
-using Aurora.CommonGUI;
 
-using Aurora.Common.Definitions;
-using Aurora.Common.Business;
-using Aurora.Common.Data.CommandTasks;
-using Aurora.Common.Data.DocumentObjects.Clipboard;
 
 using Aurora.Common.Adorners;
 using Aurora.Interfaces;
 using Path = System.IO.Path;
 using Point = System.Windows.Point;
-using Aurora.Common.Interfaces;
 
 namespace Aurora.ConnectableObjects
 {
@@ -66,7 +60,25 @@ namespace Aurora.ConnectableObjects
             // The sticky polyline uses the same toolbox image as the plain polyline.
             entry = toolbox.RegisterToolboxEntry("Aurora Controls", typeof(StickyPolylineConnector), "Sticky Connectable Polyline", "Polyline.xaml", AuroraEditorType.Logical);
             entry._ToolboxItemClicked += new ToolboxItemClickedEventHandler(entry__ToolboxItemClicked);
-   
+
+            // Connectors read from a file follow their shapes from the start, not only once their
+            // editing element has attached.
+            AuroraDesigner.DocumentChanged += new DocumentChangedEventHandler(AuroraDesigner_DocumentChanged);
+        }
+
+        void AuroraDesigner_DocumentChanged(object sender, IAuroraDocument document)
+        {
+            if (document != null)
+                JoinConnectors(document, document.DocumentRoot);
+        }
+
+        void JoinConnectors(IAuroraDocument document, object node)
+        {
+            if (node is IAuroraConnector)
+                (node as IAuroraConnector).AuroraDocument = document;
+            if (node is DependencyObject)
+                foreach (object child in LogicalTreeHelper.GetChildren(node as DependencyObject))
+                    JoinConnectors(document, child);
         }
 
         void entry__ToolboxItemClicked(IToolboxEntry entry)

@@ -5,7 +5,6 @@ using System.Xml.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Aurora.ObjectConnections;
 namespace Aurora.ConnectableObjects
 {
     /// <summary>
@@ -29,11 +28,13 @@ namespace Aurora.ConnectableObjects
         protected IAuroraDocument _AuroraDocument;
         public IAuroraDocument AuroraDocument
         {
-            // This is set-only. Each assignment subscribes to the document's property changes, and
-            // a null value throws.
+            // This is set-only. The editing element assigns it when it attaches, the plug-in when a
+            // document becomes current; the connector is subscribed to the document's property
+            // changes once, and a null value throws.
             set
             {
                 @_AuroraDocument = value;
+                value.ObjectPropertyChanged -= new DependencyObjectPropertyChangedEventHandler(ObjectPropertyChanged);
                 value.ObjectPropertyChanged += new DependencyObjectPropertyChangedEventHandler(ObjectPropertyChanged);
             }
         }

@@ -10,12 +10,7 @@ using System.Collections.Generic;
 using System.Windows.Markup;
 using System.IO;
 using System.Windows.Controls.Primitives;
-using Aurora.Common.Definitions;
-using Aurora.Common.Interfaces;
-using Aurora.Common.Data.CommandTasks;
-using Aurora.Common.Business;
 using Aurora.Common.Adorners;
-using Aurora.CommonGUI;
 using Aurora.Common;
 using Aurora.Interfaces;
 using Aurora.Tools;
@@ -74,6 +69,7 @@ namespace Aurora.ConnectableObjects
             {
                 fp.Detach();
             }
+            _focusPoints.Clear();
             base.OnCreateAdorners();
             {
                 FocusPoint focus;

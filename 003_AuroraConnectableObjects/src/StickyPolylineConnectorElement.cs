@@ -9,9 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Aurora.Common.Adorners;
-using Aurora.Controls;
 using System.Reflection;
-using Aurora.ObjectConnections;
 
 namespace Aurora.ConnectableObjects
 {
@@ -490,7 +488,7 @@ namespace Aurora.ConnectableObjects
                     double rowHeight = 0;
                     int col = 0;
                     double colWidth = 0;
-                    GetGridRowColumn(gd, ptSnap, ref row, ref col, ref rowHeight, ref colWidth);
+                    GetGridRowColumn(gd, ptSnap, out row, out col, out rowHeight, out colWidth);
                    
                     if (Points.Count == 0)
                     {

@@ -1,7 +1,6 @@
 using System;
 using Aurora.Common.Abstracts;
 using Aurora.Common.Elements;
-using Aurora.Common.Attributes;
 using Aurora.Interfaces;
 using Aurora.Tools.FolderExplorer;
 using AuroraChartController.Properties;

@@ -43,6 +43,11 @@ namespace Aurora.Tools
         /// Stored for callers but never used to filter the lists.
         /// </summary>
         BaseGroup _baseGroups = BaseGroup.AllGroups;
+        /// <summary>
+        /// The assembly whose element types are listed: the framework's, unless a subclass (the
+        /// 3rd party plug-in's TypeExplorer) names another before the window loads.
+        /// </summary>
+        protected Assembly _assembly = Assembly.GetAssembly(typeof(FrameworkElement));
         #endregion
 
         #region Constructors
@@ -162,7 +167,7 @@ namespace Aurora.Tools
 
         private void PopulateTypeList()
         {
-            Assembly asm = Assembly.GetAssembly(typeof(FrameworkElement));
+            Assembly asm = _assembly;
             Type[] array = asm.GetExportedTypes();
 
             for (int i = 0; i < array.Length; i++)

@@ -44,14 +44,13 @@ namespace Aurora.Interfaces
         None,
         Browse,
         NonRepsonsive,
-        Draw, Drawing = Draw, Create = Draw, Freehand = Draw, PolyLine = Draw,
+        Draw, Drawing = Draw, Create = Draw, Freehand = Draw, PolyLine = Draw, Line = Draw,
         Resize, All = Resize,
         Rotate,
         Skew,
         Adjustment,
         PolygonPencil,
         Edit,
-        Line,
         Unknown
     }
 
