@@ -7,6 +7,7 @@ using System.ComponentModel;
 
 using Aurora;
 using Aurora.Common;
+using Aurora.Common.Elements;
 
 using Aurora.Interfaces;
 using Aurora.Resources;
@@ -98,7 +99,7 @@ namespace Aurora.PathEditor
                 _DesignPanel.CurrentEditWindow.SetElementToBeCreated(
                     entry.ItemType,
                     typeof(AuroraControl), feToBeCreated,
-                    "Polyline Pencil", this, entry.ItemType);
+                    "Path", this, entry.ItemType);
 
             }
         }

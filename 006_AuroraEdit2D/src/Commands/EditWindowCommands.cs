@@ -279,6 +279,13 @@ namespace Aurora.Edit2D.Commands
 
     public override void Undo()
     {
+      base.Undo();
+      // Each item is laid out again by the same layout item against the rectangle it had
+      // before, which puts back what Do changed.
+      foreach (undoStruct ustruct in _UndoList)
+      {
+        _main.SelectElement(ustruct._depObject, true).SetLayout(_LayoutItem, ustruct._Rect);
+      }
     }
     #endregion
   }

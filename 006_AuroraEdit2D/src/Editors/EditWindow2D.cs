@@ -7,29 +7,19 @@ using System.Windows.Input;
 using System.Collections;
 using Aurora.Common;
 using Aurora.Common.Abstracts;
-using Aurora.Common.Attributes;
-using Aurora.Common.CommandObjects;
 using Aurora.Common.Commands;
 using Aurora.Common.ControlPanel;
 using Aurora.Common.Controls;
 using Aurora.Common.Elements;
 using System.Windows.Shapes;
-using Aurora.Common.Attributes.Packaging;
 using System.Reflection;
 using Aurora.Common.Services;
-using Aurora.Common.Controls.DesignControls;
 using System.Collections.Generic;
-using Aurora.Common.DataTypes;
-using Aurora.Common.ElementMenus;
-using Aurora.Common.Controls.SplitPanel;
-using Aurora.Common.Controls.VisualStudioStyle;
-using Aurora.Common.Providers;
 using Aurora.Interfaces;
 using Aurora.Resources;
 using Aurora.Tools;
 using Aurora.Tools.Controls;
 using Aurora.Tools.Utility;
-using Aurora.Tools.Maths;
 using Aurora.Edit2D.Commands;
 using MessageBox=Aurora.Tools.MessageBox;
 using Aurora.Edit2D.Abstracts;
@@ -127,6 +117,7 @@ namespace Aurora.Edit2D.Editors
             : base(document)
         {
             rootCanvas = new System.Windows.Controls.Grid();
+            EditorType = AuroraEditorType.Visual | AuroraEditorType.Text | AuroraEditorType.Tools | AuroraEditorType.Logical | AuroraEditorType.Graphical | AuroraEditorType.Class;
             OnCreateToolbarEntries();
         }
 
@@ -136,16 +127,16 @@ namespace Aurora.Edit2D.Editors
         protected virtual void OnCreateToolbarEntries()
         {
             // Send object to back
-            Button button = CreateCommandButton("Send To Back", "Back.xaml", typeof(SendBackCommand));
+            Button button = CreateCommandButton("Send To Back", "Back.xaml", typeof(Commands.SendBackCommand));
 
             // Move object backward
-            button = base.CreateCommandButton("Move Backward", "Backward.xaml", typeof(MoveBackwardCommand));
+            button = base.CreateCommandButton("Move Backward", "Backward.xaml", typeof(Commands.MoveBackwardCommand));
 
             // Move object forward
-            button = base.CreateCommandButton("Move Forward", "Moveforward.xaml", typeof(MoveForwardCommand));
+            button = base.CreateCommandButton("Move Forward", "Moveforward.xaml", typeof(Commands.MoveForwardCommand));
 
             // Bring object to Front
-            button = base.CreateCommandButton("Bring To Front", "Bringtofront.xaml", typeof(BringToFrontCommand));
+            button = base.CreateCommandButton("Bring To Front", "Bringtofront.xaml", typeof(Commands.BringToFrontCommand));
 
             // buttons
             // alignment
@@ -1669,7 +1660,7 @@ namespace Aurora.Edit2D.Editors
 
         public override void Copy()
         {
-            CopyCommand command = new CopyCommand();
+            Commands.CopyCommand command = new Commands.CopyCommand();
             command.CurrentEditWindow2D = this;
             CommandManager.ExecuteCommand(command);
         }
@@ -1682,7 +1673,7 @@ namespace Aurora.Edit2D.Editors
 
         public override bool Paste()
         {
-            PasteCommand command = new PasteCommand();
+            Commands.PasteCommand command = new Commands.PasteCommand();
             command.CurrentEditWindow2D = this;
             if (!CommandManager.ExecuteCommand(command))
             {

@@ -80,10 +80,10 @@ namespace Aurora.Edit2D.Editors
             RegisterToolboxEntry("Common Controls", typeof(System.Windows.Documents.FixedPage), "Fixed Page", AuroraEditorType.Text);
             RegisterToolboxEntry("Common Controls", typeof(System.Windows.Documents.Glyphs), "Glyphs", AuroraEditorType.Text);
             RegisterToolboxEntry("Common Controls", typeof(System.Windows.Documents.PageContent), "Page Content", AuroraEditorType.Text);
-            RegisterToolboxEntry("Common Controls", typeof(System.Windows.Documents.TextFlow), "Text Flow", AuroraEditorType.Text);
+            RegisterToolboxEntry("Common Controls", typeof(System.Windows.Documents.FlowDocument), "Text Flow", AuroraEditorType.Text);
 
             RegisterToolboxEntry("Grids/Panels", typeof(System.Windows.Controls.Border), "Border", AuroraEditorType.Visual);
-            RegisterToolboxEntry("Grids/Panels", typeof(System.Windows.Controls.Primitives.BulletPanel), "Bullet Panel", AuroraEditorType.Visual);
+            RegisterToolboxEntry("Grids/Panels", typeof(System.Windows.Controls.Primitives.BulletDecorator), "Bullet Panel", AuroraEditorType.Visual);
             RegisterToolboxEntry("Grids/Panels", typeof(System.Windows.Controls.Canvas), "Canvas", AuroraEditorType.Visual);
             RegisterToolboxEntry("Grids/Panels", typeof(System.Windows.Controls.DockPanel), "Dock Panel", AuroraEditorType.Visual);
             RegisterToolboxEntry("Grids/Panels", typeof(System.Windows.Controls.Frame), "Frame", AuroraEditorType.Visual);
@@ -150,7 +150,7 @@ namespace Aurora.Edit2D.Editors
 
             RegisterToolboxEntry("Styling Controls", typeof(System.Windows.Controls.ContentPresenter), "Content Presenter", AuroraEditorType.Visual);
             RegisterToolboxEntry("Styling Controls", typeof(System.Windows.Controls.Decorator), "Decorator", AuroraEditorType.Visual);
-            RegisterToolboxEntry("Styling Controls", typeof(System.Windows.Controls.Primitives.GridViewColumnHeader), "Grid View Column Header", AuroraEditorType.Visual);
+            RegisterToolboxEntry("Styling Controls", typeof(System.Windows.Controls.GridViewColumnHeader), "Grid View Column Header", AuroraEditorType.Visual);
             RegisterToolboxEntry("Styling Controls", typeof(System.Windows.Controls.GridViewHeaderRowPresenter), "Grid View Header Row Presenter", AuroraEditorType.Visual);
             RegisterToolboxEntry("Styling Controls", typeof(System.Windows.Controls.GridViewRowPresenter), "Grid View Row Presenter", AuroraEditorType.Visual);
             RegisterToolboxEntry("Styling Controls", typeof(System.Windows.Controls.ItemsPresenter), "Items Presenter", AuroraEditorType.Visual);
@@ -161,7 +161,7 @@ namespace Aurora.Edit2D.Editors
             RegisterToolboxEntry("Viewers", typeof(System.Windows.Controls.FlowDocumentReader), "Flow Document Reader", AuroraEditorType.Visual);
             RegisterToolboxEntry("Viewers", typeof(System.Windows.Controls.FlowDocumentScrollViewer), "Flow Document Scroll Viewer", AuroraEditorType.Visual);
             RegisterToolboxEntry("Viewers", typeof(System.Windows.Controls.ScrollViewer), "Scroll Viewer", AuroraEditorType.Visual);
-            RegisterToolboxEntry("Viewers", typeof(System.Windows.Controls.SinglePageViewer), "Single Page Viewer", AuroraEditorType.Visual);
+            RegisterToolboxEntry("Viewers", typeof(System.Windows.Controls.FlowDocumentPageViewer), "Single Page Viewer", AuroraEditorType.Visual);
         }
 
         /// <summary>
@@ -182,14 +182,14 @@ namespace Aurora.Edit2D.Editors
         {
             if (entry.ItemType == typeof(Polyline))
             {
-                FrameworkElement imageElement = AuroraResources.GetXamlFromResource("PolyLinePencil.xaml");
+                FrameworkElement imageElement = AuroraResources.GetXamlFromResource("PolylinePencil.xaml");
                 _DesignPanel.CurrentEditWindow.SetElementToBeCreated(entry.ItemType, typeof(AuroraPolylinePencil), imageElement, "Polyline Pencil", this, entry.ItemType);
             }
             else if (entry.ItemType == typeof(Polygon))
             {
                 // The Polygon pencil loads the same resource as the Polyline pencil,
-                // "PolyLinePencil.xaml", not the "PolygonPencil.xaml" name given at registration.
-                FrameworkElement imageElement = AuroraResources.GetXamlFromResource("PolyLinePencil.xaml");
+                // "PolylinePencil.xaml", not the "PolygonPencil.xaml" name given at registration.
+                FrameworkElement imageElement = AuroraResources.GetXamlFromResource("PolylinePencil.xaml");
                 _DesignPanel.CurrentEditWindow.SetElementToBeCreated(entry.ItemType, typeof(AuroraPolygonPencil), imageElement, "Polygon Pencil", this, entry.ItemType);
             }
         }

@@ -11,7 +11,6 @@ using Aurora.Common;
 using Aurora.Interfaces;
 
 using Aurora.Resources;
-using Aurora.Common.Utilities;
 using Aurora.Common.Adorners;
 using Aurora.Common.Elements;
 
@@ -97,6 +96,9 @@ namespace Aurora.PathEditor.Editors
 
         protected override void OnCreateToolbarEntries()
         {
+            // The 2D editor's buttons (z-order, the Alignment drop button, Resize/Rotate/Skew) act
+            // on the selected geometries; aligning reaches PathGeometryElement.SetLayout.
+            base.OnCreateToolbarEntries();
         }
 
 

@@ -662,7 +662,10 @@ namespace Aurora.PathEditor.GeometryElements
             // Stored before the base call, so OnEditorMouseMove measures drag deltas from this
             // press.
             lastPoint = pt;
-            base.OnEditorMouseLeftButtonDown(e, pt);
+            // In Draw mode the base is skipped: it would start a move, and the whole path would
+            // then follow the mouse between the clicks that add segments.
+            if (this.ElementDrawingMode != DrawingMode.Draw)
+                base.OnEditorMouseLeftButtonDown(e, pt);
             if (this.ElementDrawingMode == DrawingMode.Draw)
             {
                 PathSegment newSegment = null;
@@ -994,8 +997,8 @@ namespace Aurora.PathEditor.GeometryElements
             {
                 case LayoutItem.Left:
                     {
-                        // The offset is old minus new. MoveAllPoints adds it, so the sign is the
-                        // opposite of a plain move to rect.
+                        // The offset is old minus new; MoveRelative moves by its negation, so the
+                        // path goes to rect.
                         x = oldRect.X - rect.X;
                         MoveRelative(x, y);
                         break;
@@ -1064,7 +1067,10 @@ namespace Aurora.PathEditor.GeometryElements
 
         private void MoveRelative(double x, double y)
         {
-            MoveAllPoints(new Point(x, y));
+            // As in OnMoveBy, the start point is not part of GetAllPoints and is moved on its own.
+            Point pt = CurrentFigure.StartPoint;
+            _auroraDocument.SetValueOnElement(CurrentFigure, PathFigure.StartPointProperty, new Point(pt.X - x, pt.Y - y));
+            MoveAllPoints(new Point(-x, -y));
             UpdateAdorners();
         }
 
