@@ -1,5 +1,6 @@
 namespace DevStudioInstall.Properties
 {
+	using System.CodeDom.Compiler;
 	using System.ComponentModel;
 	using System.Diagnostics;
 	using System.Globalization;
