@@ -95,8 +95,9 @@ namespace Aurora.ConnectableObjects
                 focusRect.Stroke = brush;
                 focusRect.StrokeThickness = 5;
                 focusRect.Fill = brushfill;
-                // The highlight rectangle is added each time adorners are created.
-                // OnRemoveAdorners takes it out again.
+                // The highlight rectangle is added each time adorners are created. The point
+                // menu and Escape rebuild them without OnRemoveAdorners, so it is taken out first.
+                _auroraEditor.ActiveLayerCanvas.Children.Remove(focusRect);
                 _auroraEditor.ActiveLayerCanvas.Children.Add(focusRect);
             }
         }

@@ -52,7 +52,7 @@ namespace Aurora.Edit2D.Commands
 
       foreach (IAuroraElement aElement in _main.SelectionService)
       {
-        if (aElement != this.CurrentEditWindow2D.ActiveLayer)
+        if (aElement.DocumentObject != this.CurrentEditWindow2D.ActiveLayer)
         {
           undoEntry entry = new undoEntry();
 
