@@ -199,6 +199,26 @@ namespace Aurora.Common
             if (_DocumentTree != null)
                 _DocumentTree.Dispose();
             _DocumentTree = new AuroraDocumentTree(this);
+            _DocumentTree.SelectItemFromTree += new DependencyObjectEventHandler(DocumentTree_SelectItemFromTree);
+            _DocumentTree.CurrentRootChanged += new RootChangingEventHandler(DocumentTree_CurrentRootChanged);
+        }
+
+        /// <summary>
+        /// An element clicked in the tree is selected in the editor.
+        /// </summary>
+        private void DocumentTree_SelectItemFromTree(object sender, DependencyObject dependencyObject)
+        {
+            if (_CurrentEditor != null)
+                _CurrentEditor.SelectElement(dependencyObject);
+        }
+
+        /// <summary>
+        /// An element double-clicked in the tree is edited; the tree marks it only when the
+        /// designer could launch an editor for it.
+        /// </summary>
+        private void DocumentTree_CurrentRootChanged(DependencyObject newRoot, ref bool canBeLowered)
+        {
+            canBeLowered = _DesignerPanel.LaunchEditorForElement(newRoot);
         }
 
         #region Element calls

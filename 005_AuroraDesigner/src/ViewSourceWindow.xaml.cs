@@ -521,6 +521,13 @@ namespace Aurora.Designer
                             } 
                         }
                     }
+                    // The text after the tag (an element's text content) is kept, so Apply keeps it.
+                    if (charIndex < line.Length)
+                    {
+                        run = CreateValueRun();
+                        run.Text = line.Substring(charIndex);
+                        mainParagraph.Inlines.Add(run);
+                    }
                     mainParagraph.Inlines.Add(new LineBreak());
                     // Increment the auto-indent after we end an element.
                     if (!line.EndsWith("/>") && !line.StartsWith("</"))

@@ -50,6 +50,8 @@ namespace Aurora.SolutionExplorer
 
 		private void WindowLoaded(object sender, EventArgs e)
 		{
+			// Built once: the tab control loads the page again each time its tab is chosen.
+			this.Loaded -= new RoutedEventHandler(WindowLoaded);
 			// Insert code required on object creation below this point.
 			base.LastChildFill = true;
 

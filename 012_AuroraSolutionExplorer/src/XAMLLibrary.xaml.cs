@@ -51,6 +51,8 @@ namespace Aurora.SolutionExplorer
         /// </summary>
         void WindowLoaded(object sender, EventArgs e)
         {
+            // Built once: the tab control loads the library again each time its tab is chosen.
+            this.Loaded -= new RoutedEventHandler(WindowLoaded);
             buttonToClipBoard.Click += new RoutedEventHandler(buttonToClipBoard_Click);
             _rootTreeItem.Header = "Clip Art";
             _treeView.Items.Add(_rootTreeItem);

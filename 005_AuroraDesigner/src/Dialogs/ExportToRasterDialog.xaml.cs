@@ -91,25 +91,19 @@ namespace Aurora.Designer.Dialogs
 
             try
             {
-                this.DialogResult = true;
-                // Hiding before the conversions lets the catch block call Show again if parsing
-                // fails; DialogResult is already true here, so the caller sees success once Close
-                // runs.
-                this.Hide();
-
                 DpiX = System.Convert.ToDouble(txbDpiX.Text);
                 DpiY = System.Convert.ToDouble(txbDpiY.Text);
                 // The Tag holds the PixelFormat value read by reflection in PopulateBitsPerPixel,
                 // so the cast matches what was stored there.
                 PixelFormat = (PixelFormat)((ListBoxItem)lbBitTypes.SelectedItem).Tag;
                 
-                this.Close();
+                // Setting DialogResult closes the dialog, so it comes once the values are read;
+                // if parsing fails, the dialog stays open for a correction.
+                this.DialogResult = true;
             }
             catch (System.Exception ex)
             {
                  Tools.MessageBox.Show(ex.Message);
-                 this.Show();
-                 this.DialogResult = false;               
             }
         }
 

@@ -55,7 +55,9 @@ namespace Aurora.Tools.Controls
             gradientBar.Margin = new Thickness(5);
             gradientBar.SetValue(Grid.RowSpanProperty, 3);
             gradientBar.SetValue(Grid.ColumnProperty, 1);
-            this.Children.Add(gradientBar);
+            // Loaded fires again when the tab is chosen again; the bar is added only once.
+            if (!this.Children.Contains(gradientBar))
+                this.Children.Add(gradientBar);
 
             // Defaults
             txtAdd.Text = "0.5";

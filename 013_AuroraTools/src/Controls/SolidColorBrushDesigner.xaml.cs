@@ -67,7 +67,9 @@ namespace Aurora.Tools.Controls
             // The handlers are attached on Loaded and detached on Unloaded, so the controls do not
             // react while the designer is off the visual tree.
             colorWheel.ColorChanged += new ColorWheel.ColorChangedEventHandler(colorWheel_ColorChanged);
-            ((Panel)gridWheel).Children.Add((UIElement)colorWheel);
+            // Loaded fires again when the tab is chosen again; the wheel is added only once.
+            if (!gridWheel.Children.Contains(colorWheel))
+                ((Panel)gridWheel).Children.Add((UIElement)colorWheel);
             // The ValueChanged handlers are attached only after the wheel is in place, because
             // several of them read colorWheel.
             sliderR.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(sliderR_ValueChanged);
@@ -89,6 +91,7 @@ namespace Aurora.Tools.Controls
         {
             // Each removal uses a new delegate built from the same method. Delegate equality makes
             // it remove the one added in UserControlLoaded.
+            colorWheel.ColorChanged -= new ColorWheel.ColorChangedEventHandler(colorWheel_ColorChanged);
             sliderR.ValueChanged -= new System.Windows.RoutedPropertyChangedEventHandler<double>(sliderR_ValueChanged);
             sliderG.ValueChanged -= new System.Windows.RoutedPropertyChangedEventHandler<double>(sliderG_ValueChanged);
             sliderB.ValueChanged -= new System.Windows.RoutedPropertyChangedEventHandler<double>(sliderB_ValueChanged);

@@ -48,7 +48,9 @@ namespace Aurora.Tools.Controls
 			cboNamedVisuals.SetValue(Grid.ColumnSpanProperty, 2);
 			cboNamedVisuals.Margin = new Thickness(5, 0, 5, 5);
 			cboNamedVisuals.Height = 25;
-			ControlCanvas.Children.Add(cboNamedVisuals);
+			// Loaded fires again when the tab is chosen again; the combo box is added only once.
+			if (!ControlCanvas.Children.Contains(cboNamedVisuals))
+				ControlCanvas.Children.Add(cboNamedVisuals);
 
 			cboNamedVisuals.SelectedIndex = -1;
 			cboNamedVisuals.SelectionChanged += new SelectionChangedEventHandler(cboNamedVisuals_SelectionChanged);

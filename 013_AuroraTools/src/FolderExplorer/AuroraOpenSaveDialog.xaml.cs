@@ -73,7 +73,6 @@ namespace Aurora.Tools.FolderExplorer
 
         private void fileControl_FileItemDoubleClicked(object sender, System.EventArgs e)
         {
-            DialogResult = true;
             CloseWindow();
         }
 
@@ -85,7 +84,6 @@ namespace Aurora.Tools.FolderExplorer
             }
             else
             {
-                DialogResult = true;
                 CloseWindow();
             }
         }
@@ -105,7 +103,7 @@ namespace Aurora.Tools.FolderExplorer
                 string fileExtention = fileControl.FileExtention.Replace("*", "");
                 // The case-insensitive compare keeps "Form.XAML" from becoming "Form.XAML.xaml".
                 // With the "*.*" filter, no extension is added.
-                if (!fileName.ToUpper().EndsWith(fileExtention.ToUpper()) && (fileControl.FilterPattern != "*.*"))
+                if (!fileName.ToUpper().EndsWith(fileExtention.ToUpper()) && (fileControl.FileExtention != "*.*"))
                 {
                     fileName += fileExtention;
                 }
@@ -117,8 +115,8 @@ namespace Aurora.Tools.FolderExplorer
                     MessageBoxResult result = MessageBox.Show("The file " + fileName + " already exists. Do you want to over write it?", "File Exists", MessageBoxButton.YesNo, MessageBoxImage.Question);
                     if (result != MessageBoxResult.Yes)
                     {
-                        // Declining leaves the dialog open and the cursor restored. DialogResult
-                        // was already set to true, so Close is not called here.
+                        // Declining leaves the dialog open and the cursor restored. DialogResult is
+                        // set (which closes the dialog) only once the name is settled.
                         Cursor = Cursors.Arrow;
                         return;
                     }
@@ -138,7 +136,7 @@ namespace Aurora.Tools.FolderExplorer
             // FileName.
             FileName = fileName;
             Cursor = Cursors.Arrow;
-            this.Close();
+            DialogResult = true;
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
