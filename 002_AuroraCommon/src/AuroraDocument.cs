@@ -146,15 +146,30 @@ namespace Aurora.Common
         }
 
         /// <summary>
-        /// For a Window or Page root, its content becomes the editable root.
+        /// For a Window or Page root, its content becomes the editable root. It is taken out of the
+        /// root, so that its editor can show it; SaveDocument puts it back for the save.
         /// </summary>
         public void LowerEditableRoot()
         {
             if (DocumentRoot is ContentControl)
+            {
                 _EditableRoot = (DocumentRoot as ContentControl).Content as DependencyObject;
+                (DocumentRoot as ContentControl).Content = null;
+            }
             else if (DocumentRoot is Page)
+            {
                 _EditableRoot = (DocumentRoot as Page).Content as DependencyObject;
+                (DocumentRoot as Page).Content = null;
+            }
             _bEditableRootLowered = true;
+        }
+
+        private void SetRootContent(object content)
+        {
+            if (DocumentRoot is ContentControl)
+                (DocumentRoot as ContentControl).Content = content;
+            else if (DocumentRoot is Page)
+                (DocumentRoot as Page).Content = content;
         }
 
         public bool LoadDocument(string filename)
@@ -179,7 +194,27 @@ namespace Aurora.Common
         {
             if (EditorSerializationBegin != null)
                 EditorSerializationBegin(this);
+            // A lowered editable root stands in its editor's panel: it is the root's content
+            // again only while the root is written.
+            Panel host = null;
+            int index = 0;
+            if (_bEditableRootLowered && _EditableRoot is FrameworkElement)
+            {
+                host = (_EditableRoot as FrameworkElement).Parent as Panel;
+                if (host != null)
+                {
+                    index = host.Children.IndexOf(_EditableRoot as UIElement);
+                    host.Children.RemoveAt(index);
+                }
+                SetRootContent(_EditableRoot);
+            }
             bool bRet = _XAMLDocument.SaveDocument(file);
+            if (_bEditableRootLowered && _EditableRoot is FrameworkElement)
+            {
+                SetRootContent(null);
+                if (host != null)
+                    host.Children.Insert(index, _EditableRoot as UIElement);
+            }
             if (EditorSerializationEnd != null)
                 EditorSerializationEnd(this);
             return bRet;

@@ -66,6 +66,7 @@ namespace Aurora.Common{
 			_AuroraDocument.ObjectRemoved			-= new DependencyObjectsEventHandler        (_AuroraDocument_ObjectRemoved);
 			_AuroraDocument.ObjectOrderChanged		-= new DependencyObjectOrderChangedEventHandler(_AuroraDocument_ObjectOrderChanged);
 			_AuroraDocument.ObjectPropertyChanged	-= new DependencyObjectPropertyChangedEventHandler(_AuroraDocument_ObjectPropertyChanged);
+			_AuroraDocument.DesignerPanel.UserSettings.SettingsChanged  -= new EventHandler(UserSettings_SettingsChanged);
             
 			// _RootItem is replaced with a fresh item, so the old root is no longer referenced
 			// from here. Its handlers stay attached.

@@ -436,9 +436,7 @@ namespace Aurora.Tools.Utility
 			{
 				PathFigure	pathFigure = (PathFigure)parent;
 
-				MessageBox.Show("Individual segments cannot be deleted in this version of winfx");
-
-				success = false;
+				success = pathFigure.Segments.Remove(child as PathSegment);
 			}
 			else if (parent is Viewport3D) 
 			{
