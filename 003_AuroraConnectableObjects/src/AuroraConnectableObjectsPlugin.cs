@@ -69,7 +69,7 @@ namespace Aurora.ConnectableObjects
         void AuroraDesigner_DocumentChanged(object sender, IAuroraDocument document)
         {
             if (document != null)
-                JoinConnectors(document, document.DocumentRoot);
+                JoinConnectors(document, document.EditableRoot);
         }
 
         void JoinConnectors(IAuroraDocument document, object node)
