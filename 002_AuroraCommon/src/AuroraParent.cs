@@ -9,7 +9,15 @@ namespace Aurora.Common
     public static class AuroraParent
     {
         public static readonly DependencyProperty AuroraParentProperty =
-            DependencyProperty.RegisterAttached("AuroraParent", typeof(DependencyObject), typeof(AuroraParent));
+            DependencyProperty.RegisterAttached("AuroraParent", typeof(ParentLink), typeof(AuroraParent));
+
+        // The parent is kept in a holder that is not a DependencyObject, so it does not become an
+        // inheritance context of the child: a Freezable parent would, and the child's change
+        // notices would then loop through its collection, the parent and back to the child.
+        private class ParentLink
+        {
+            public DependencyObject Parent;
+        }
 
         public static void AssignAuroraParent(DependencyObject d, DependencyObject parent)
         {
@@ -18,7 +26,9 @@ namespace Aurora.Common
             if (d is Freezable && ((Freezable)d).IsFrozen)
                 return;
 
-            d.SetValue(AuroraParentProperty, parent);
+            ParentLink link = new ParentLink();
+            link.Parent = parent;
+            d.SetValue(AuroraParentProperty, link);
         }
 
         public static void ClearAuroraParent(DependencyObject d)
@@ -48,7 +58,8 @@ namespace Aurora.Common
             }
             else //non-visual
             {
-                return d.GetValue(AuroraParentProperty) as DependencyObject;
+                ParentLink link = d.GetValue(AuroraParentProperty) as ParentLink;
+                return link != null ? link.Parent : null;
             }
 
             return null;

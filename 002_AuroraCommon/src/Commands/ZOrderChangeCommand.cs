@@ -64,8 +64,7 @@ namespace Aurora.Common.Commands
             // Each object is put back at its recorded index with an absolute MoveType.To move.
             foreach (undoEntry entry in _UndoList)
             {
-                FrameworkElement fwObject = entry._depObject as FrameworkElement;
-                _auroraDocument.ChangeElementOrder(fwObject, MoveType.To, entry._originalIndex);
+                _auroraDocument.ChangeElementOrder(entry._depObject, MoveType.To, entry._originalIndex);
             }
         }
 
@@ -79,8 +78,7 @@ namespace Aurora.Common.Commands
 
             foreach (undoEntry entry in _UndoList)
             {
-                FrameworkElement fwObject = entry._depObject as FrameworkElement;
-                _auroraDocument.ChangeElementOrder(fwObject, _MoveType, _ToIndex);
+                _auroraDocument.ChangeElementOrder(entry._depObject, _MoveType, _ToIndex);
             }
         }
 

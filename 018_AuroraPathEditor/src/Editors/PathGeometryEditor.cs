@@ -96,9 +96,6 @@ namespace Aurora.PathEditor.Editors
 
         protected override void OnCreateToolbarEntries()
         {
-            // The 2D editor's buttons (z-order, the Alignment drop button, Resize/Rotate/Skew) act
-            // on the selected geometries; aligning reaches PathGeometryElement.SetLayout.
-            base.OnCreateToolbarEntries();
         }
 
 
@@ -125,9 +122,10 @@ namespace Aurora.PathEditor.Editors
             else if (topLevelElement.Data.GetType() != typeof(GeometryGroup))
             {
                 // An existing single geometry is kept as the group's first child instead of being
-                // replaced.
+                // replaced, with the path as its Aurora parent, as a loaded group's children have.
                 geoGroup = new GeometryGroup();
                 geoGroup.Children.Add(topLevelElement.Data);
+                AuroraParent.AssignAuroraParent(topLevelElement.Data, topLevelElement);
                 topLevelElement.Data = geoGroup;
             }
             else

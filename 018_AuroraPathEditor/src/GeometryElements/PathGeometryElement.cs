@@ -823,6 +823,9 @@ namespace Aurora.PathEditor.GeometryElements
         protected override void OnEditorMouseRightButtonUp(MouseButtonEventArgs e, Point pt)
         {
             OnResizeEnd();
+            // The editor can send this more than once for one click, and every right click comes
+            // here, so the ribbons already built are taken off first.
+            OnRemoveAdorners();
             OnCreateAdorners();
             ElementDrawingMode = DrawingMode.Resize;
             UpdateAdorners();
