@@ -651,7 +651,7 @@ namespace Aurora.Edit3D
 
         #region Command Handling
 
-        private void CommandManager_CommandAdded(IAuroraCommand command)
+        internal void CommandManager_CommandAdded(IAuroraCommand command)
         {
             AbstractCommand3D currentCommand = command as AbstractCommand3D;
             // Only commands that are active when added take over input; the camera is disabled so

@@ -8,9 +8,10 @@ using Aurora.Edit3D.MathHelper;
 namespace Aurora.Edit3D.Commands
 {
     /// <summary>
-    /// Base of the toolbox's "3D Objects" commands. The first Do arms the command; the next click
-    /// on the ground plane places the object CreateModel makes there, through the document, and
-    /// selects it. Undo removes the object and Redo adds the same one again.
+    /// Base of the toolbox's "3D Objects" commands. The first Do arms the command and returns
+    /// false, so nothing is recorded; the next click on the ground plane places the object
+    /// CreateModel makes there by running the command through the window's command manager, which
+    /// records it, and selects it. Undo removes the object and Redo adds the same one again.
     /// </summary>
     public abstract class CreateObjectCommand3D : AbstractCommand3D
     {
@@ -24,7 +25,7 @@ namespace Aurora.Edit3D.Commands
                 IsActive = true;
             else
                 EditWindow3D.AuroraDocument.AddElement(EditWindow3D.ActiveLayer, TargetModel, true, false);
-            return true;
+            return TargetModel != null;
         }
 
         public override void Undo()
@@ -47,7 +48,10 @@ namespace Aurora.Edit3D.Commands
                 return;
 
             TargetModel = CreateModel(groundPoint);
-            EditWindow3D.AuroraDocument.AddElement(EditWindow3D.ActiveLayer, TargetModel, true, false);
+            // No longer waiting for a click, so the window does not take the command up again when
+            // it is recorded; it stays current until MouseUp.
+            IsActive = false;
+            EditWindow3D.CommandManager.ExecuteCommand(this);
             EditWindow3D.SelectElement(TargetModel);
         }
 

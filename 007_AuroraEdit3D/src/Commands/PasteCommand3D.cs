@@ -43,6 +43,8 @@ namespace Aurora.Edit3D.Commands
             _pastedModels.Clear();
             string retStr = Clipboard.GetDataObject().GetData(typeof(String)) as String;
             Viewport3D v3dPaste = Tools.Utility.SerializerHelper.ParseXAMLStringFromClipBoard_3D(retStr);
+            // Text that is not 3D models has already been reported by the parser; nothing is pasted.
+            if (v3dPaste == null) return false;
             EditWindow3D.SelectionService.Clear();
             // The clipboard models come back as the children of the Model3DGroup in the
             // viewport's ModelVisual3D.

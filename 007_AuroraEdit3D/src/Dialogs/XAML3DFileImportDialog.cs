@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -147,10 +148,12 @@ namespace Aurora.Edit3D.Dialogs
                     Viewport3D vp3D = ((UIElementCollection)canvas.Children)[0] as Viewport3D;
                     if (vp3D != null)
                     {
-                        // XfileConverter writes the mesh as the first child of the Model3DGroup
-                        // that is the ModelVisual3D's Content.
-                        ModelVisual3D modelVisual = vp3D.Children[0] as ModelVisual3D;
-                        GeometryModel3D meshToAdd = (modelVisual.Content as Model3DGroup).Children[0] as GeometryModel3D;
+                        // The first ModelVisual3D's Content is read: XfileConverter writes the mesh
+                        // into a Model3DGroup there, others put the GeometryModel3D there itself.
+                        // Anything else leaves meshToAdd null and is skipped.
+                        ModelVisual3D modelVisual = vp3D.Children.OfType<ModelVisual3D>().FirstOrDefault();
+                        Model3D content = modelVisual == null ? null : modelVisual.Content;
+                        GeometryModel3D meshToAdd = content is Model3DGroup ? (content as Model3DGroup).Children.OfType<GeometryModel3D>().FirstOrDefault() : content as GeometryModel3D;
 
                         if (meshToAdd != null)
                         {

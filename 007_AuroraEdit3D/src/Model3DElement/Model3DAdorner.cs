@@ -202,7 +202,7 @@ namespace Aurora.Edit3D.Model3DElement
                 case TransformMode.SCALE:
                     double scale = Math.Max(0.01, 1 + along);
                     Vector3D scaleVector = new Vector3D(1, 1, 1) + axis * (scale - 1);
-                    matrix.ScalePrepend(scaleVector);
+                    matrix.ScaleAt(scaleVector, _StartCenter);
                     break;
             }
             return matrix;

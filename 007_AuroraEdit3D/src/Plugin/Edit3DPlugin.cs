@@ -61,6 +61,8 @@ namespace Aurora.Edit3D.Plugin
 
             if (command.IsActive)
             {
+                // An armed command is not recorded, so CommandAdded does not hand it to the window.
+                command.EditWindow3D.CommandManager_CommandAdded(command);
                 command.EditWindow3D.SetElementToBeCreated(typeof(System.Windows.Media.Media3D.Geometry3D), typeof(Edit3D.Model3DElement.Model3DElement), toolBoxEntry.Image, command.EditWindow3D.Title);
             }
         }      

@@ -360,6 +360,11 @@ namespace Aurora.Tools.Utility
 						success = true;
 					}
 				}
+				else if (parent is Model3DGroup) 
+				{
+					((Model3DGroup)parent).Children.Add((Model3D)child);
+					success = true;
+				}
 				else if (parent is IAddChild) 
 				{
 					IAddChild addChild = (IAddChild)parent;
@@ -462,6 +467,10 @@ namespace Aurora.Tools.Utility
 						}
 					}
 				}
+			}
+			else if (parent is Model3DGroup) 
+			{
+				success = ((Model3DGroup)parent).Children.Remove(child as Model3D);
 			}
 			// Added support for FlowDocuments
 			else if (parent is FlowDocument) 
