@@ -89,10 +89,11 @@ namespace Aurora.ConnectableObjects
         {
             int count = Points.Count;
             // Syncing relies on the index alignment built in OnCreateAdorners. It runs only once
-            // there are at least two points and two focus points.
+            // there are at least two points and two focus points. A point clicked after Escape
+            // rebuilt the handles while drawing has no handle until drawing ends, so it is skipped.
             if (count > 1 && _focusPoints.Count > 1)
             {
-                for (int i = 0; i < count; i++)
+                for (int i = 0; i < count && i < _focusPoints.Count; i++)
                 {
                     _focusPoints[i].CenterX = Points[i].X;
                     _focusPoints[i].CenterY = Points[i].Y;

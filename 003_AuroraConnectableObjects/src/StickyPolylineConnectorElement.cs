@@ -115,11 +115,12 @@ namespace Aurora.ConnectableObjects
         {
 
             int i;
-            // update all positions of the control points
+            // update all positions of the control points; a point clicked after Escape rebuilt
+            // the handles while drawing has no handle until drawing ends, so it is skipped
 
             if (this.Points.Count > 1 && _focusPoints.Count > 1)
             {
-                for (i = 0; i < this.Points.Count; i++)
+                for (i = 0; i < this.Points.Count && i < _focusPoints.Count; i++)
                 {
                     _focusPoints[i].CenterX = Points[i].X;
                     _focusPoints[i].CenterY =Points[i].Y;

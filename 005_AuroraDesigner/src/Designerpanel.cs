@@ -1335,6 +1335,17 @@ namespace Aurora.Designer
 				EditorChanged(this.CurrentDocument, this.CurrentEditWindow);
 			}
 		}
+		/// <summary>
+		/// Raised again for the current document when its content was replaced in place (View
+		/// Source Apply), so listeners take up the new elements as after a document switch.
+		/// </summary>
+		internal void FireDocumentChanged()
+		{
+			if(this.DocumentChanged != null)
+			{
+				DocumentChanged(this, this.CurrentDocument);
+			}
+		}
 		#region Events
 		/// <summary>
 		/// Only reacts to selection changes raised by the document tab control itself, not to

@@ -591,6 +591,9 @@ namespace Aurora.Designer
                 designerPanel.CurrentDocument.FileName = filepath;
                 // Editing moves to the new root, so the design surface shows the applied source.
                 designerPanel.LaunchEditorForElement(designerPanel.CurrentDocument.EditableRoot);
+                // The new elements are announced as after a document switch; the connectable
+                // objects plug-in joins the reparsed connectors to the document there.
+                designerPanel.FireDocumentChanged();
             }
             catch (Exception exception)
             {

@@ -35,17 +35,16 @@ namespace Aurora.Interfaces
     }
 
     /// <summary>
-    /// The mode an element editor works in. Drawing a new shape has several names, and Resize is
-    /// the All of AuroraControl.
+    /// The mode an element editor works in. Drawing a new shape has several names, and Normal (the
+    /// mode an element starts and ends drawing in) and Resize are the All of AuroraControl.
     /// </summary>
     public enum DrawingMode
     {
-        Normal,
+        Normal, Resize = Normal, All = Normal,
         None,
         Browse,
         NonRepsonsive,
         Draw, Drawing = Draw, Create = Draw, Freehand = Draw, PolyLine = Draw, Line = Draw,
-        Resize, All = Resize,
         Rotate,
         Skew,
         Adjustment,

@@ -13,6 +13,7 @@ namespace Aurora.Common.Commands
 		public List<DependencyObject> DependencyObjectList = new List<DependencyObject>();
 		public IAuroraDocument AuroraDocument = null;
 		private IDataObject _previousClipData = null;
+		private List<DependencyObject> _Parents = new List<DependencyObject>();
 
 		public CutCommand()
 		{
@@ -43,9 +44,12 @@ namespace Aurora.Common.Commands
 			}
 
 			// Elements are removed even when serialization produced an empty string.
-			// AuroraDocument must be set before Do.
+			// AuroraDocument must be set before Do. The removals run inside this command and are not
+			// recorded on their own, so each parent is kept for Undo.
+			_Parents.Clear();
 			foreach (DependencyObject depDeletObject in DependencyObjectList)
 			{
+				_Parents.Add(AuroraParent.GetAuroraParent(depDeletObject));
 				AuroraDocument.RemoveElement(depDeletObject);
 			}
 
@@ -55,6 +59,8 @@ namespace Aurora.Common.Commands
 		public override void Undo()
 		{
 			base.Undo();
+			for (int i = 0; i < DependencyObjectList.Count; i++)
+				AuroraDocument.AddElement(_Parents[i], DependencyObjectList[i], true, false);
 		}
 
 

@@ -41,8 +41,9 @@ namespace Aurora.Common.Commands
             _ObjectsMoved.Clear();
             _DeletedEditorColumnDef = _EditorGrid.ColumnDefinitions[_ColumnToDelete];
 
-            //remove objects in the column to be deleted
-            for (int i=0; i < _EditorGrid.Children.Count; i++)
+            //remove objects in the column to be deleted, from the last, so a removal does not shift
+            //the ones still to be read
+            for (int i=_EditorGrid.Children.Count - 1; i >= 0; i--)
             {
                 FrameworkElement curObject = _EditorGrid.Children[i] as FrameworkElement;
                 int column = Grid.GetColumn(curObject);
@@ -51,7 +52,7 @@ namespace Aurora.Common.Commands
                 // to 2, and leaves column 0 as it is.
                 if (column == _ColumnToDelete)
                 {
-                    _ObjectsRemoved.Add(curObject);
+                    _ObjectsRemoved.Insert(0, curObject);
                     _Document.RemoveElement(curObject);
                 }
                 else if (column > _ColumnToDelete)

@@ -37,7 +37,8 @@ namespace Aurora.Common.Commands
 
 			// The row definition is kept so Undo can put back the same instance at the same index.
 			this._DeletedEditorRowDef = this._EditorGrid.RowDefinitions[_RowToDelete];
-			for (int i = 0; i < this._EditorGrid.Children.Count; i++)
+			// Children are read from the last, so a removal does not shift the ones still to be read.
+			for (int i = this._EditorGrid.Children.Count - 1; i >= 0; i--)
 			{
 				FrameworkElement feObject = this._EditorGrid.Children[i] as FrameworkElement;
 				int iCurrentRow = Grid.GetRow(feObject);
@@ -45,7 +46,7 @@ namespace Aurora.Common.Commands
 				// 3 becomes 2 when row 2 is deleted.
 				if (iCurrentRow == this._RowToDelete)
 				{
-					this._ObjectsRemoved.Add(feObject);
+					this._ObjectsRemoved.Insert(0, feObject);
 					this._Document.RemoveElement(feObject);
 				}
 				else if (iCurrentRow > this._RowToDelete)

@@ -269,11 +269,9 @@ namespace Aurora.Edit2D.Commands
       _bDoneState = true;
       foreach (undoStruct ustruct in _UndoList)
       {
-        FrameworkElement feElem = ustruct._depObject as FrameworkElement;
-        // A fresh element editor is built for each recorded object, because only the object itself
-        // was saved.
-        IAuroraElement auroraElement = _main.AuroraDocument.DesignerPanel.ElementRegistrationService.CreateElementEditorForType(feElem.GetType(), ustruct._depObject);       
-        auroraElement.SetLayout(_LayoutItem, _MasterRect);
+        // Only the object itself was saved, so its element editor is taken from the selection, or
+        // built and attached, as Undo does.
+        _main.SelectElement(ustruct._depObject, true).SetLayout(_LayoutItem, _MasterRect);
       }
     }
 

@@ -72,9 +72,11 @@ namespace Aurora.Edit2D.Commands
     public override void Undo()
     {
       base.Undo();
-      // Entries are restored in the order they were moved, each to its recorded index.
-      foreach (undoEntry entry in _UndoList)
+      // Entries are restored in the reverse of the order they were moved, each to its recorded
+      // index, so each index is put back into the order it was taken from.
+      for (int i = _UndoList.Count - 1; i >= 0; i--)
       {
+        undoEntry entry = _UndoList[i];
         FrameworkElement feElem = entry._depObject as FrameworkElement;
         _main.AuroraDocument.ChangeElementOrder(feElem, MoveType.ToIndex, entry._originalIndex);
       }

@@ -80,7 +80,7 @@ namespace Aurora.Edit2D.Editors
             RegisterToolboxEntry("Common Controls", typeof(System.Windows.Documents.FixedPage), "Fixed Page", AuroraEditorType.Text);
             RegisterToolboxEntry("Common Controls", typeof(System.Windows.Documents.Glyphs), "Glyphs", AuroraEditorType.Text);
             RegisterToolboxEntry("Common Controls", typeof(System.Windows.Documents.PageContent), "Page Content", AuroraEditorType.Text);
-            RegisterToolboxEntry("Common Controls", typeof(System.Windows.Documents.FlowDocument), "Text Flow", AuroraEditorType.Text);
+            RegisterToolboxEntry("Common Controls", typeof(System.Windows.Controls.FlowDocumentScrollViewer), "Text Flow", AuroraEditorType.Text);
 
             RegisterToolboxEntry("Grids/Panels", typeof(System.Windows.Controls.Border), "Border", AuroraEditorType.Visual);
             RegisterToolboxEntry("Grids/Panels", typeof(System.Windows.Controls.Primitives.BulletDecorator), "Bullet Panel", AuroraEditorType.Visual);
