@@ -194,8 +194,20 @@ namespace Aurora.Common
         {
             if (EditorSerializationBegin != null)
                 EditorSerializationBegin(this);
-            // A lowered editable root stands in its editor's panel: it is the root's content
-            // again only while the root is written.
+            bool bRet = false;
+            WriteDocumentRoot(delegate(DependencyObject root) { bRet = _XAMLDocument.SaveDocument(file); });
+            if (EditorSerializationEnd != null)
+                EditorSerializationEnd(this);
+            return bRet;
+        }
+
+        /// <summary>
+        /// Writes the document root, for the save and for the editors' export. A lowered editable
+        /// root stands in its editor's panel: it is the root's content again only while the root
+        /// is written.
+        /// </summary>
+        public void WriteDocumentRoot(Action<DependencyObject> write)
+        {
             Panel host = null;
             int index = 0;
             if (_bEditableRootLowered && _EditableRoot is FrameworkElement)
@@ -208,16 +220,13 @@ namespace Aurora.Common
                 }
                 SetRootContent(_EditableRoot);
             }
-            bool bRet = _XAMLDocument.SaveDocument(file);
+            write(DocumentRoot);
             if (_bEditableRootLowered && _EditableRoot is FrameworkElement)
             {
                 SetRootContent(null);
                 if (host != null)
                     host.Children.Insert(index, _EditableRoot as UIElement);
             }
-            if (EditorSerializationEnd != null)
-                EditorSerializationEnd(this);
-            return bRet;
         }
 
         public void Dispose()

@@ -998,14 +998,18 @@ namespace Aurora.Common
 		public virtual void Export(System.IO.FileStream fileStream)
 		{
 			// This exports the first selected element when there is a selection, and the whole
-			// document otherwise.
+			// document otherwise, written as the save writes it (a lowered Window or Page content
+			// back in its root).
 			DependencyObject de = this.AuroraDocument.DocumentRoot;
 			if (this.SelectionService.Count > 0)
 			{
 				de = this.SelectionService[0].DocumentObject;
 			}
 			System.Xml.XmlTextWriter xw = new System.Xml.XmlTextWriter(fileStream, System.Text.Encoding.UTF8);
-			XamlWriter.Save(de,xw);
+			if (de == this.AuroraDocument.DocumentRoot)
+				(this.AuroraDocument as AuroraDocument).WriteDocumentRoot(delegate(DependencyObject root) { XamlWriter.Save(root, xw); });
+			else
+				XamlWriter.Save(de,xw);
 			// Closing the XmlTextWriter also closes fileStream.
 			xw.Close();
 		}

@@ -1176,10 +1176,10 @@ namespace Aurora.Designer
 			Double editorVerticalOffset				= (editorTabItem.Content as ScrollViewer).VerticalOffset;
 			Double editorHorizontalOffset			= (editorTabItem.Content as ScrollViewer).HorizontalOffset;
 			#endregion
-			#region If the selected object is the document's root and the editable roots is not lowered then use the editfable root instead
-			// While the editable root is not lowered, choosing the document root means editing its
-			// editable root instead.
-			if(objectToEdit == _CurrentDocument.DocumentRoot && _CurrentDocument.IsEditableRootLowered == false)
+			#region If the selected object is the document's root and the editable roots is lowered then use the editfable root instead
+			// While the editable root is lowered, choosing the document root means editing its
+			// editable root (the Window or Page content) instead.
+			if(objectToEdit == _CurrentDocument.DocumentRoot && _CurrentDocument.IsEditableRootLowered == true)
 			{
 				objectToEdit						= _CurrentDocument.EditableRoot;
 			}
@@ -1197,8 +1197,8 @@ namespace Aurora.Designer
 			{
 				System.Windows.Markup.IAddChild objectToEditAddChild= objectToEdit as System.Windows.Markup.IAddChild;
 				DependencyObject objectToEdit1			= null;
-				#region If the selected object is the document's root and the editable roots is not lowered then use the editfable root instead
-				if(objectToEditAddChild == _CurrentDocument.DocumentRoot && _CurrentDocument.IsEditableRootLowered == false)
+				#region If the selected object is the document's root and the editable roots is lowered then use the editfable root instead
+				if(objectToEditAddChild == _CurrentDocument.DocumentRoot && _CurrentDocument.IsEditableRootLowered == true)
 				{
 					objectToEdit1						= _CurrentDocument.EditableRoot;
 				}

@@ -179,11 +179,11 @@ namespace Aurora.Designer
         {
             _cboAvailableObjects.Items.Clear();
             // A root that is no FrameworkElement (a flow document) has no named elements listed.
-            if (_currentDocument == null || !(_currentDocument.DocumentRoot is FrameworkElement)) return;
+            if (_currentDocument == null || !(_currentDocument.EditableRoot is FrameworkElement)) return;
 
             SortedList<string, FrameworkElement> namedList = new SortedList<string, FrameworkElement>();
 
-            GetNamedItems(_currentDocument.DocumentRoot as FrameworkElement, namedList);
+            GetNamedItems(_currentDocument.EditableRoot as FrameworkElement, namedList);
 
             //Add elements
             foreach (string key in namedList.Keys)

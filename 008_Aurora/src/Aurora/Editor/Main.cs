@@ -118,7 +118,7 @@ namespace Aurora.Editor
 		private void _designer_Loaded(object sender, RoutedEventArgs e)
 		{
 			if (_commandLineFileToEdit != "" && _designer.EditorRegistrationService != null)
-				_designer.LoadDocument(_commandLineFileToEdit);
+				_designer.LoadDocument(System.IO.Path.GetFullPath(_commandLineFileToEdit));
 		}
 
 		private void mnuAboutVelvoto_Click(object sender, RoutedEventArgs e)
