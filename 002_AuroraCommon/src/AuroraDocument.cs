@@ -70,15 +70,18 @@ namespace Aurora.Common
         }
 
         /// <summary>
-        /// Setting the root builds a new document tree for it.
+        /// Setting a new root builds a new document tree for it; setting the root it already holds
+        /// (the flow document editor does on every edit) keeps the tree the explorer shows.
         /// </summary>
         public DependencyObject DocumentRoot
         {
             get { return _XAMLDocument.DocumentRoot; }
             set
             {
+                bool bNewRoot = value != _XAMLDocument.DocumentRoot;
                 _XAMLDocument.DocumentRoot = value;
-                BuildDocumentTree();
+                if (bNewRoot)
+                    BuildDocumentTree();
             }
         }
 

@@ -374,13 +374,18 @@ namespace Aurora.FlowDocumentEditor.Editor
         void _auroraTextEditor_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Every edit sets the document root again, so the host always holds the live
-            // FlowDocument.
+            // FlowDocument, and marks the document changed, so its tab shows the change.
             AuroraDocument.DocumentRoot = _auroraTextEditor.Document;
+            AuroraDocument.IsDirty = true;
         }
 
         
         public override bool NewDocument(object objectToEdit)
         {
+            // The designer keeps this editor when its own document is chosen again, and the text
+            // box is already set up for it.
+            if (_auroraTextEditor.Document == objectToEdit)
+                return true;
             this.Initialize();
             // Clearing the background appears to let mouse input reach the text box instead of the
             // hit-test canvas.
