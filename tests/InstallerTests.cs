@@ -49,6 +49,10 @@ namespace Aurora.Tests
 		}
 
 		// Runs a built program under mono, pressing Return (Yes / OK) on each message box titled in turn.
+		// Only a visible box is searched for: Mono names a window before it maps it, and the X server
+		// refuses to focus a window that is not yet viewable. xdotool ends with an X error when a
+		// window it walks closes under it (the box before), so a failed try is made again; Return
+		// is its last step, so a retry never presses twice.
 		void Run(string exe, string args, params string[] boxes)
 		{
 			var info = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe) + " " + args) { UseShellExecute = false };
@@ -57,7 +61,11 @@ namespace Aurora.Tests
 			using (var p = Process.Start(info))
 			{
 				foreach (string box in boxes)
-					Assert.Equal(0, Sh("timeout", "30 xdotool search --sync --name \"^" + box + "$\" windowfocus --sync key Return"));
+				{
+					var watch = Stopwatch.StartNew();
+					while (Sh("timeout", "30 xdotool search --sync --onlyvisible --name \"^" + box + "$\" windowfocus --sync key Return") != 0)
+						Assert.True(watch.Elapsed.TotalSeconds < 30, box);
+				}
 				Assert.True(p.WaitForExit(60000));
 			}
 		}
