@@ -398,6 +398,12 @@ namespace Aurora.Common
             _XAMLDocument.IsDirty = true;
             if (ObjectOrderChanged != null)
                 ObjectOrderChanged(this, dependencyObject, moveType, oldIndex, newIndex);
+            // Reinserting a PathGeometry clones its figures (HeirarchyHelper.InsertChild), whose
+            // segments still name the figures they were cloned from.
+            if (dependencyObject is System.Windows.Media.PathGeometry)
+                foreach (System.Windows.Media.PathFigure figure in (dependencyObject as System.Windows.Media.PathGeometry).Figures)
+                    foreach (System.Windows.Media.PathSegment segment in figure.Segments)
+                        AuroraParent.AssignAuroraParent(segment, figure);
             if (DocumentAltered != null)
                 DocumentAltered(this);
             return oldIndex;

@@ -1125,8 +1125,9 @@ namespace Aurora.Designer
 		/// <summary>
 		/// Asks the registration service for an editor by the element's runtime type. If the
 		/// document already has an editor of that same type and that editor's content canvas is the
-		/// document root, or the element is that root (a flow document, which its editor holds in a
-		/// text box), the existing editor is returned and the new one is dropped. Otherwise the
+		/// document root, or the element is that root and already held (a flow document, which its
+		/// editor holds in a text box; a root View Source has just parsed is held by nothing), the
+		/// existing editor is returned and the new one is dropped. Otherwise the
 		/// new editor gets the element as its active layer and is made visible. The result is null
 		/// when no editor is registered for the type.
 		/// </summary>
@@ -1137,7 +1138,8 @@ namespace Aurora.Designer
 			// Those two must therefore be set whenever the other conditions pass.
 			if(document != null && editor != null
 				&& document.CurrentEditor != null && document.CurrentEditor.GetType() == editor.GetType()
-				&& (CurrentEditWindow.ContentCanvas == CurrentDocument.DocumentRoot || element == CurrentDocument.DocumentRoot))
+				&& (CurrentEditWindow.ContentCanvas == CurrentDocument.DocumentRoot
+					|| (element == CurrentDocument.DocumentRoot && LogicalTreeHelper.GetParent(element as DependencyObject) != null)))
 			{
 				return document.CurrentEditor;
 			}

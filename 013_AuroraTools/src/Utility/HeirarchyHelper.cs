@@ -593,6 +593,11 @@ namespace Aurora.Tools.Utility
 				}
 					
 			}
+			else if (parent is Model3DGroup) 
+			{
+				((Model3DGroup)parent).Children.Insert(index, (Model3D)child);
+				success = true;
+			}
 			// Added support for FlowDocuments
 			else if (parent is FlowDocument) 
 			{

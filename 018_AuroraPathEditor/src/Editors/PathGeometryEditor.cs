@@ -122,11 +122,12 @@ namespace Aurora.PathEditor.Editors
             else if (topLevelElement.Data.GetType() != typeof(GeometryGroup))
             {
                 // An existing single geometry is kept as the group's first child instead of being
-                // replaced, with the path as its Aurora parent, as a loaded group's children have.
+                // replaced. It is added through the document, so it and its figures and segments get
+                // their Aurora parents, as a loaded group's children have.
+                Geometry geometry = topLevelElement.Data;
                 geoGroup = new GeometryGroup();
-                geoGroup.Children.Add(topLevelElement.Data);
-                AuroraParent.AssignAuroraParent(topLevelElement.Data, topLevelElement);
                 topLevelElement.Data = geoGroup;
+                AuroraDocument.AddElement(topLevelElement, geometry, false, false);
             }
             else
             {

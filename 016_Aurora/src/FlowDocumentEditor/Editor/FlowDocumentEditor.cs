@@ -374,7 +374,10 @@ namespace Aurora.FlowDocumentEditor.Editor
         void _auroraTextEditor_TextChanged(object sender, TextChangedEventArgs e)
         {
             // Every edit sets the document root again, so the host always holds the live
-            // FlowDocument, and marks the document changed, so its tab shows the change.
+            // FlowDocument, and marks the document changed, so its tab shows the change. Giving the
+            // text box its document (UndoAction.Clear) is no edit.
+            if (e.UndoAction == UndoAction.Clear)
+                return;
             AuroraDocument.DocumentRoot = _auroraTextEditor.Document;
             AuroraDocument.IsDirty = true;
         }
