@@ -820,7 +820,8 @@ namespace Aurora.Common{
 				this.CompleteWaitCursor();
 				// This re-bolds the active layer, because its item may have just been rebuilt and
 				// would otherwise lose the bold marking.
-				BoldElement(_AuroraDocument.CurrentEditor.ActiveLayer, true);
+				if(_AuroraDocument.CurrentEditor.ActiveLayer != null)
+					BoldElement(_AuroraDocument.CurrentEditor.ActiveLayer, true);
 
 			}
 		}

@@ -252,7 +252,7 @@ namespace Aurora.ConnectableObjects
         private void RefreshFocusPoints()
         {
             PointCollection pnts = Points;
-            for (int i = 0; i < pnts.Count; i++)
+            for (int i = 0; i < pnts.Count && i < _focusPoints.Count; i++)
             {
                 _focusPoints[i].Center = pnts[i];
                 _focusPoints[i].UpdateLayout();

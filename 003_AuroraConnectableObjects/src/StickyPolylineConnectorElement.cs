@@ -295,9 +295,10 @@ namespace Aurora.ConnectableObjects
         private void RefreshFocusPoints()
         {
             PointCollection points = Points;
-            for (int i = 0; i < points.Count; i++)
+            // A point clicked after Escape rebuilt the handles while drawing has no handle, so it
+            // is skipped.
+            for (int i = 0; i < points.Count && i < _focusPoints.Count; i++)
             {
-                // This assumes _focusPoints has at least as many entries as Points.
                 _focusPoints[i].Center = points[i];
                 _focusPoints[i].UpdateLayout();
             }

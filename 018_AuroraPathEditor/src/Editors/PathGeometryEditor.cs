@@ -123,8 +123,11 @@ namespace Aurora.PathEditor.Editors
             {
                 // An existing single geometry is kept as the group's first child instead of being
                 // replaced. It is added through the document, so it and its figures and segments get
-                // their Aurora parents, as a loaded group's children have.
+                // their Aurora parents, as a loaded group's children have. A frozen one (text Data
+                // parses into a frozen StreamGeometry) is replaced by an editable copy.
                 Geometry geometry = topLevelElement.Data;
+                if (geometry.IsFrozen)
+                    geometry = geometry is StreamGeometry ? PathGeometry.CreateFromGeometry(geometry) : geometry.Clone();
                 geoGroup = new GeometryGroup();
                 topLevelElement.Data = geoGroup;
                 AuroraDocument.AddElement(topLevelElement, geometry, false, false);
