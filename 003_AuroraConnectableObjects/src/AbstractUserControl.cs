@@ -303,9 +303,9 @@ namespace Aurora.ConnectableObjects
                 }
                 else
                 {
-                    // Only Hidden handles are brought back. A Collapsed handle stays collapsed
-                    // even after it gets a non-zero centre.
-                    if (fp.Visibility == Visibility.Hidden)
+                    // A Collapsed handle is brought back once it has a non-zero centre. A Hidden
+                    // handle stays hidden.
+                    if (fp.Visibility == Visibility.Collapsed)
                         fp.Visibility = Visibility.Visible;
                 }
                 // Each focus point is moved through _generalTransfrom on every update. A

@@ -100,6 +100,7 @@ namespace Aurora.ConnectableObjects
 
 
             UpdateAdorners();
+            mouseOverTarget = null;
 
         }
         /// <summary>

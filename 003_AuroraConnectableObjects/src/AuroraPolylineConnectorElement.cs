@@ -533,13 +533,12 @@ namespace Aurora.ConnectableObjects
             {
                 switch (e.Key)
                 {
-                    // Escape removes the last drawn point. Remove works by value, so it removes
-                    // the first point equal to it.
+                    // Escape removes the last drawn point.
                     case System.Windows.Input.Key.Escape:
                         pnts = Points.Clone();
                         if (pnts.Count > 0)
                         {
-                            pnts.Remove(pnts[pnts.Count - 1]);
+                            pnts.RemoveAt(pnts.Count - 1);
                         }
                         Points = pnts;
                         CreateAdorners();

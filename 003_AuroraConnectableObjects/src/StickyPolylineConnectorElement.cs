@@ -561,12 +561,10 @@ namespace Aurora.ConnectableObjects
             {
                 if (e.Key == Key.Escape)
                 {
-                    // Escape removes the last drawn point. Remove takes out the first point equal
-                    // to it, so when a duplicate of the last point appears earlier, that earlier
-                    // copy is the one removed.
+                    // Escape removes the last drawn point.
                     points = this.Points.Clone();
                     if (points.Count > 0)
-                        points.Remove(points[points.Count - 1]);
+                        points.RemoveAt(points.Count - 1);
                     Points = points;
                     CreateAdorners();
                     e.Handled = true;

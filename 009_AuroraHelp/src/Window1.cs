@@ -53,8 +53,6 @@ namespace AuroraHelp
             CreateNewListItem("Controls", "Combo Box", "ComboBox.xaml");
 			CreateNewListItem("Controls", "Expander", "Expander.xaml");
             
-            CreateNewListItem("Controls", "Tab Control", "TabControl.xaml");
-            
             //graphics
             CreateNewListItem("Graphics and Effects", "Opacity Mask", "OpacityMask.xaml");
             CreateNewListItem("Graphics and Effects", "Styles", "Styles.xaml");

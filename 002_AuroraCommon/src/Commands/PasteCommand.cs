@@ -92,7 +92,7 @@ namespace Aurora.Common.Commands
                         contentControl.Content = contentControl.Name;
                     }
 
-                    _auroraDesigner.CurrentEditWindow.SelectElement(curObject);
+                    _auroraDesigner.CurrentEditWindow.SelectElement(curObject, true);
                 }
             }
 

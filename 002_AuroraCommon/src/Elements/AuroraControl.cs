@@ -933,17 +933,19 @@ namespace Aurora.Common.Elements {
         }
 
         /// <summary>
-        /// The new position is snapped as an absolute value. In a grid, the element moves to
-        /// whichever cell now holds it.
+        /// Unless bIgnoreSnap is set, the new position is snapped as an absolute value. In a grid,
+        /// the element moves to whichever cell now holds it.
         /// </summary>
         protected override void OnMoveBy( double x, double y, bool bIgnoreSnap ) {
             bUpdateOverride = true;
 
-            double newLeft = Left;
-            double newTop = Top;
+            double newLeft = Left + x;
+            double newTop = Top + y;
 
-            newLeft = SnapValue(newLeft + x, Orientation.Horizontal);
-            newTop = SnapValue(newTop + y, Orientation.Vertical);
+            if (!bIgnoreSnap) {
+                newLeft = SnapValue(newLeft, Orientation.Horizontal);
+                newTop = SnapValue(newTop, Orientation.Vertical);
+            }
 
             Left = newLeft;
             Top = newTop;
@@ -1824,11 +1826,7 @@ namespace Aurora.Common.Elements {
 
             // Get the angle of rotation from the rotate transform before this skew transform
             Vector diff = new Vector(newMousePos.X - _LastMousePos.X, newMousePos.Y - _LastMousePos.Y);
-            Vector v = new Vector(0, -1);
-
-            if (fp == bottomcenter || fp == topcenter ) {
-                v = new Vector(1, 0);
-            }
+            Vector v = new Vector(1, 0);
 
             Vector transformedVector = EditorFrameworkElement.RenderTransform.Value.Transform(v);
             Vector transformedVector0 = new Vector(0, 0);

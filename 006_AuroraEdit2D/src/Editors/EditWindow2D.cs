@@ -3172,8 +3172,7 @@ namespace Aurora.Edit2D.Editors
                 for (int count = 0; count < gridControl.ColumnDefinitions.Count; count++)
                 {
                     // The header and splitter caches hold 256 entries. A grid with more than 256
-                    // columns or rows makes these indexers throw. Once created, headers are reused
-                    // and are never removed when the grid shrinks.
+                    // columns or rows makes these indexers throw. Once created, headers are reused.
                     Button columnHeader = this._ColumnHeaders[count];
                     GridSplitter columnSplitter = this._ColumnSplitters[count];
                     System.Windows.Controls.ColumnDefinition column = gridControl.ColumnDefinitions[count];
@@ -3214,6 +3213,16 @@ namespace Aurora.Edit2D.Editors
                         columnSplitter.DragDelta += new DragDeltaEventHandler(this.HeaderSplitter_DragDelta);
                         this._ColumnSplitters[count] = columnSplitter;
                     }
+                }
+                // Headers and splitters past the new count are removed from the docks and caches.
+                for (int count = gridControl.ColumnDefinitions.Count; count < this._ColumnHeaders.Length; count++)
+                {
+                    if (this._ColumnHeaders[count] != null)
+                        this._GridColumnDock.Children.Remove(this._ColumnHeaders[count]);
+                    if (this._ColumnSplitters[count] != null)
+                        this._GridColumnDock.Children.Remove(this._ColumnSplitters[count]);
+                    this._ColumnHeaders[count] = null;
+                    this._ColumnSplitters[count] = null;
                 }
 
                 for (int count = 0; count < gridControl.RowDefinitions.Count; count++)
@@ -3264,6 +3273,15 @@ namespace Aurora.Edit2D.Editors
                         this._RowSplitters[count] = rowSplitter;
 
                     }
+                }
+                for (int count = gridControl.RowDefinitions.Count; count < this._RowHeaders.Length; count++)
+                {
+                    if (this._RowHeaders[count] != null)
+                        this._GridRowDock.Children.Remove(this._RowHeaders[count]);
+                    if (this._RowSplitters[count] != null)
+                        this._GridRowDock.Children.Remove(this._RowSplitters[count]);
+                    this._RowHeaders[count] = null;
+                    this._RowSplitters[count] = null;
                 }
 
             }

@@ -170,7 +170,7 @@ namespace PriveTo {
         internal PointHitTestResult DoHitTest(PointHitTestParameters hitTestParams) {
             // A point outside the geometry bounds gives no hit.
             if (!HitTestBounds.Contains(hitTestParams.HitPoint)) return null;
-            return null;
+            return new PointHitTestResult(this, hitTestParams.HitPoint);
         }
 
         public static readonly DependencyProperty PercentProperty = DependencyProperty.Register("Percent", typeof(double), typeof(AuroraPieSlice));

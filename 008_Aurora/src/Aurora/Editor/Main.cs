@@ -301,10 +301,10 @@ namespace Aurora.Editor
 		private void Exit_Click(object sender, RoutedEventArgs e)
 		{
 			// CloseAll Docs might let in a pref dialog, seeming as if were doing nothing
-			_designer.File_CloseAllDocuments();
-			// Closing the main window leads to OnClosing, which tries to close all documents a
-			// second time.
-			Application.Current.MainWindow.Close();
+			// The main window is closed only once every document is closed, so OnClosing finds
+			// none left to ask about.
+			if (_designer.File_CloseAllDocuments())
+				Application.Current.MainWindow.Close();
 		}
 
 		private void Undo_Click(object sender, RoutedEventArgs e)

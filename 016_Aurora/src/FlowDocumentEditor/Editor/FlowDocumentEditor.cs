@@ -291,8 +291,13 @@ namespace Aurora.FlowDocumentEditor.Editor
 
         public void StretchSelectedText()
         {
-            // Always sets Expanded and never toggles back, unlike bold and italic.
-            _auroraTextEditor.SelectionSetFontStretch(FontStretches.Expanded);
+            // A mixed selection reads as Normal, so the first click makes all of it expanded.
+            if (_auroraTextEditor.SelectionGetFontStretch() == FontStretches.Normal)
+            {
+                _auroraTextEditor.SelectionSetFontStretch(FontStretches.Expanded);
+                return;
+            }
+            _auroraTextEditor.SelectionSetFontStretch(FontStretches.Normal);
         }
 
         public void ItalicSelectedText()
