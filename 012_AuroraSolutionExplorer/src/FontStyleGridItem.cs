@@ -44,7 +44,8 @@ namespace Aurora.SolutionExplorer
             if (_comboBox.Items.Count == 0) LoadComboBox();
 
             // Shows the closed combo box in the current style.
-            _comboBox.FontStyle = (FontStyle)this.PropertyValue;
+            if (this.PropertyValue is FontStyle) _comboBox.FontStyle = (FontStyle)this.PropertyValue;
+            else _comboBox.ClearValue(Control.FontStyleProperty);
             _comboBox.HorizontalAlignment = HorizontalAlignment.Stretch;
             _comboBox.MinWidth = 50;
             Grid.SetColumn(_comboBox, 1);

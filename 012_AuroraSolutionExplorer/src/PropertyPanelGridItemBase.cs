@@ -497,9 +497,9 @@ namespace Aurora.SolutionExplorer
             }
             else
             {
-                // When the dialog is cancelled, any preview the dialog applied is undone. A
-                // property that had no value is cleared; otherwise the old brush is restored.
-                if (OldBrush == null)
+                // When the dialog is cancelled, any preview the dialog applied is undone. A single
+                // target that had no value is cleared; otherwise the old brush is restored.
+                if (OldBrush == null && brushEditor.TargetObject != null)
                     FirePropertyClearedEvent();
                 else
                 {
@@ -730,6 +730,7 @@ namespace Aurora.SolutionExplorer
         private void _textBox_SetValue(string entered)
         {
             ConvertValue(entered);
+            bIsDirty = false;
         }
 
         protected override void PropertyValueChanged()
@@ -751,8 +752,6 @@ namespace Aurora.SolutionExplorer
         bool bIsDirty;
         void _textBox_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            // bIsDirty is never reset, so after the first key press every later loss of focus
-            // commits the text again.
             bIsDirty = true;
             if (e.Key == System.Windows.Input.Key.Return)
             {

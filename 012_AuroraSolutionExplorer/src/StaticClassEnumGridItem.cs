@@ -24,6 +24,11 @@ namespace Aurora.SolutionExplorer
         /// Per instance, unlike the font style and family rows, so each row keeps its own items.
         /// </summary>
         protected ComboBox _comboBox = new ComboBox();
+        /// <summary>
+        /// Stays false until LoadComboBox has filled the list, so the selection made while loading
+        /// is not written back to the property.
+        /// </summary>
+        private bool _loaded = false;
         public StaticClassEnumGridItem(MemberInfo memberInfo, object selectedObject)
             : base(memberInfo, selectedObject)
         {
@@ -55,6 +60,7 @@ namespace Aurora.SolutionExplorer
             // LoadComboBox runs in OnRowNumberSet, after the derived constructor has set
             // _staticClassType.
             if (_comboBox.Items.Count == 0) LoadComboBox();
+            _loaded = true;
 
             _comboBox.HorizontalAlignment = HorizontalAlignment.Stretch;
             _comboBox.MinWidth = 50;
@@ -100,6 +106,7 @@ namespace Aurora.SolutionExplorer
         {
             try
             {
+                if (!_loaded) return;
                 Label comboBoxItem = (Label ) e.AddedItems[0];
                 // Setting the value from a selection raises PropertyValueChanged, which finds this
                 // item already selected and does nothing further.

@@ -86,11 +86,11 @@ namespace Aurora.Tools
 		{
 			if (tbcColors.SelectedItem == tabSolid)
 			{
-				tabColors_initialize();
+				tabSolid_initialize();
 			}
 			else if (tbcColors.SelectedItem == tabColors)
 			{
-				tabSolid_initialize();
+				tabColors_initialize();
 			}
 
 			if (e.AddedItems.Count > 0)

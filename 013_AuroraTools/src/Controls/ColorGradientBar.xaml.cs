@@ -80,9 +80,14 @@ namespace Aurora.Tools.Controls {
         }
 
         protected override void OnMouseMove(MouseEventArgs e) {
-            if (e.LeftButton == MouseButtonState.Pressed) {
-                Point mousePosition = e.GetPosition(this);
+            Point mousePosition = e.GetPosition(this);
 
+            // Over the bar, listeners get the offset under the mouse, worked out as a peg drag
+            // does.
+            if (MouseOver != null && mousePosition.Y >= _barTop && mousePosition.Y <= _barBottom)
+                MouseOver(this, e, (mousePosition.Y - _barTop) / (_barBottom - _barTop));
+
+            if (e.LeftButton == MouseButtonState.Pressed) {
                 if (_selectedPeg != null) {
                     // Moves above or below the bar are ignored rather than pinned, so the peg
                     // stays at its last in-bar offset.

@@ -24,13 +24,17 @@ namespace Aurora.Tools.Controls
         public event BrushChangedEventHandler BrushChanged;
 
         /// <summary>
-        /// Lists are filled before the selection handlers are attached, so filling them raises no
-        /// BrushChanged.
+        /// Lists are filled once, before the selection handlers are attached, so filling them raises
+        /// no BrushChanged.
         /// </summary>
         private void UserControlLoaded(object sender, RoutedEventArgs e)
         {
-            AddNamedBrushes();
-            AddSystemBrushes();
+            if (!_listsFilled)
+            {
+                AddNamedBrushes();
+                AddSystemBrushes();
+                _listsFilled = true;
+            }
 
             _namedColorsListBox.SelectionChanged += new SelectionChangedEventHandler(_namedColorsListBox_SelectionChanged);
             _namedColorsListBox.KeyUp += new KeyEventHandler(_namedColorsListBox_KeyUp);
@@ -95,6 +99,11 @@ namespace Aurora.Tools.Controls
 
         private void UserControlUnloaded(object sender, RoutedEventArgs e)
         {
+            _namedColorsListBox.SelectionChanged -= new SelectionChangedEventHandler(_namedColorsListBox_SelectionChanged);
+            _namedColorsListBox.KeyUp -= new KeyEventHandler(_namedColorsListBox_KeyUp);
+            _systemColorsListBox.SelectionChanged -= new SelectionChangedEventHandler(_systemColorsListBox_SelectionChanged);
+            btnTransparent.Click -= new RoutedEventHandler(btnTransparent_Click);
+            btnNull.Click -= new RoutedEventHandler(btnNull_Click);
         }
 
         public virtual void Refresh()
@@ -204,5 +213,7 @@ namespace Aurora.Tools.Controls
         }
 
         private SolidColorBrush _solidBrush;
+
+        private bool _listsFilled = false;
     }
 }

@@ -25,11 +25,11 @@ namespace Aurora.Tools.Controls {
 
 		public SavedBrushDesigner() {
 			InitializeComponent();
+			LoadBrushes();
 		}
 
 		public event BrushChangedEventHandler BrushChanged;
 		private void UserControlLoaded(object sender, RoutedEventArgs e) {
-			LoadBrushes();
 		}
 
 		/// <summary>

@@ -239,7 +239,9 @@ namespace Aurora.Tools.Controls
             // Reset the wheel to the stored base colour before reading ColorHSV, so the new
             // saturation replaces that colour's saturation instead of building on the previous
             // step's result.
+            colorWheel.ColorChanged -= new ColorWheel.ColorChangedEventHandler(colorWheel_ColorChanged);
             colorWheel.Color = colorTemp;
+            colorWheel.ColorChanged += new ColorWheel.ColorChangedEventHandler(colorWheel_ColorChanged);
             ColorHandler.HSV hsv = colorWheel.ColorHSV;
             ColorHandler.HSV hsvNew = new ColorHandler.HSV(hsv.Hue, val, hsv.value);
             Color rgbCoresp = ColorHandler.HSVtoColor2(hsvNew);
