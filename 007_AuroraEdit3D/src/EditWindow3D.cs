@@ -253,12 +253,15 @@ namespace Aurora.Edit3D
 
         public override void Export(System.IO.FileStream fileStream)
         {
+            PerspectiveCamera editorCamera = _Editor3DManager.PerspectiveCamera.Clone();
             _Editor3DManager.EndSceneEditing();
             // The scene is taken out of editing mode first so the export does not carry editor
             // objects, and the camera is stored as a clone so later camera moves do not change the
-            // saved file.
+            // saved file. Editing then begins again with the editor's camera, as after a save.
             AuroraDocument.SetValueOnElement(ActiveLayer, Viewport3D.CameraProperty, _Editor3DManager.PerspectiveCamera.Clone());
             base.Export(fileStream);
+            _Editor3DManager.BeginSceneEditing(this, ActiveLayer as Viewport3D);
+            _Editor3DManager.PerspectiveCamera = editorCamera;
         }
 
         //Cache these values so that we can restore our editor's camera and scene once the doc is done saving

@@ -36,12 +36,11 @@ namespace Aurora.Edit3D.Commands
                 _bRanDialog = true;
             }
 
-            // If the dialog was cancelled, Do still succeeds and adds nothing, and Undo does
-            // nothing too.
+            // If the dialog was cancelled, Do adds nothing and fails, so no step is recorded.
             if(_Target != null)
             auroraDoc.AddElement(EditWindow3D.ActiveLayer, _Target, true, false);
 
-            return true;
+            return _Target != null;
         }
 
         public override void Undo()

@@ -62,7 +62,7 @@ namespace Aurora.Edit3D.MathHelper
         {
             Vector3D lookDirection = _CameraMatrix.positionVector - _VectorTarget;
 
-            _Yaw = (float)MathFunctions.GetRadAngleBetween(lookDirection, new Vector3D(0.0, 0.0, 1.0), new Vector3D(0.0, 1.0, 0.0));
+            _Yaw = (float)MathFunctions.GetRadAngleBetween(new Vector3D(lookDirection.X, 0.0, lookDirection.Z), new Vector3D(0.0, 0.0, 1.0), new Vector3D(0.0, 1.0, 0.0));
 
             Matrix44 rotationY = new Matrix44();
             rotationY.BuildRotationY(_Yaw);

@@ -395,7 +395,7 @@ namespace Aurora.Edit3D.MathHelper
         #region Advanced Math Functions
         #region Quadratic and Cubic Solutions
 
-        public static void SolveQuadratic(double a, double b, double c, double[] solutions)
+        public static void SolveQuadratic(double a, double b, double c, out double[] solutions)
         {
             solutions = null;
             double discrim = (b * b) - (4 * a * c);
@@ -417,7 +417,7 @@ namespace Aurora.Edit3D.MathHelper
                 return;
         } // void SolveQuadratic()
 
-        public static void SolveCubic(double a, double b, double c, double d, double[] solutions,
+        public static void SolveCubic(double a, double b, double c, double d, out double[] solutions,
                                       bool returnOnlyUniqueSolutions)
         {
             solutions = null;

@@ -584,8 +584,8 @@ namespace Aurora.Edit3D.MathHelper
         }
 
         /// <summary>
-        /// The first rotation is built about Y from the pitch argument. Yaw then turns about that
-        /// matrix's right row, and roll about its forward row after the yaw has been applied.
+        /// The first rotation is built about Y from the yaw argument. Pitch then turns about that
+        /// matrix's right row, and roll about its forward row after the pitch has been applied.
         /// Changing this order changes which axis each angle turns about.
         /// </summary>
         public void BuildRotationYPR(float yaw, float pitch, float roll)
@@ -593,8 +593,8 @@ namespace Aurora.Edit3D.MathHelper
             Matrix44 yawMat = new Matrix44();
             Matrix44 transform = new Matrix44();
 
-            yawMat.BuildRotationY(pitch);
-            transform.BuildRotationAxis(yawMat.rightVector, yaw);
+            yawMat.BuildRotationY(yaw);
+            transform.BuildRotationAxis(yawMat.rightVector, pitch);
             // Post-multiplying keeps the earlier rotation first under the row-vector convention,
             // so the next axis is read from the updated rows.
             yawMat *= transform;

@@ -142,8 +142,8 @@ namespace Aurora.PathEditor.GeometryElements
 
 
         /// <summary>
-        /// Width is the diameter; setting Width to 10 gives RadiusX 5 and leaves the center where
-        /// it is, so the left edge also moves.
+        /// Width is the diameter; setting Width to 10 gives RadiusX 5 and keeps the left edge where
+        /// it is, so the center moves, as a rectangle keeps its position.
         /// </summary>
         public override double Width
         {
@@ -153,6 +153,7 @@ namespace Aurora.PathEditor.GeometryElements
             }
             set
             {
+                CenterX = Left + value / 2;
                 RadiusX = value / 2;
             }
         }
@@ -165,6 +166,7 @@ namespace Aurora.PathEditor.GeometryElements
             }
             set
             {
+                CenterY = Top + value / 2;
                 RadiusY = value / 2;
             }
         }

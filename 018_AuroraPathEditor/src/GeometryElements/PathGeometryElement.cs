@@ -1531,9 +1531,11 @@ namespace Aurora.PathEditor.GeometryElements
                 // Single-point segments are deleted whole.
                 _auroraDocument.RemoveElement(pi.Segment, true, true);
             }
-            // Ribbons are rebuilt because the number of end points has changed.
+            // Ribbons are rebuilt because the number of end points has changed, then updated so
+            // they sit on their points.
             base.RemoveAdorners();
             base.CreateAdorners();
+            base.UpdateAdorners();
         }
        
     }
