@@ -3214,16 +3214,7 @@ namespace Aurora.Edit2D.Editors
                         this._ColumnSplitters[count] = columnSplitter;
                     }
                 }
-                // Headers and splitters past the new count are removed from the docks and caches.
-                for (int count = gridControl.ColumnDefinitions.Count; count < this._ColumnHeaders.Length; count++)
-                {
-                    if (this._ColumnHeaders[count] != null)
-                        this._GridColumnDock.Children.Remove(this._ColumnHeaders[count]);
-                    if (this._ColumnSplitters[count] != null)
-                        this._GridColumnDock.Children.Remove(this._ColumnSplitters[count]);
-                    this._ColumnHeaders[count] = null;
-                    this._ColumnSplitters[count] = null;
-                }
+                RemoveHeadersFrom(gridControl.ColumnDefinitions.Count, this._ColumnHeaders, this._ColumnSplitters, this._GridColumnDock);
 
                 for (int count = 0; count < gridControl.RowDefinitions.Count; count++)
                 {
@@ -3274,16 +3265,21 @@ namespace Aurora.Edit2D.Editors
 
                     }
                 }
-                for (int count = gridControl.RowDefinitions.Count; count < this._RowHeaders.Length; count++)
-                {
-                    if (this._RowHeaders[count] != null)
-                        this._GridRowDock.Children.Remove(this._RowHeaders[count]);
-                    if (this._RowSplitters[count] != null)
-                        this._GridRowDock.Children.Remove(this._RowSplitters[count]);
-                    this._RowHeaders[count] = null;
-                    this._RowSplitters[count] = null;
-                }
+                RemoveHeadersFrom(gridControl.RowDefinitions.Count, this._RowHeaders, this._RowSplitters, this._GridRowDock);
 
+            }
+        }
+        // Headers and splitters past the new count are removed from the dock and the caches.
+        private void RemoveHeadersFrom(int first, Button[] headers, GridSplitter[] splitters, Grid dock)
+        {
+            for (int count = first; count < headers.Length; count++)
+            {
+                if (headers[count] != null)
+                    dock.Children.Remove(headers[count]);
+                if (splitters[count] != null)
+                    dock.Children.Remove(splitters[count]);
+                headers[count] = null;
+                splitters[count] = null;
             }
         }
         private void rowHeader_Click(object sender, RoutedEventArgs e)

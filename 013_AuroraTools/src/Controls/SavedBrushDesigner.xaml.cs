@@ -29,8 +29,6 @@ namespace Aurora.Tools.Controls {
 		}
 
 		public event BrushChangedEventHandler BrushChanged;
-		private void UserControlLoaded(object sender, RoutedEventArgs e) {
-		}
 
 		/// <summary>
 		/// Only the samples are dropped here; the shared brush dictionary stays loaded.
