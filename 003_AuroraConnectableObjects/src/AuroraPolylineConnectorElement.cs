@@ -384,12 +384,15 @@ namespace Aurora.ConnectableObjects
 
             Points = pnts;
 
+            // The removed point's own attachment is dropped with it.
+            polylineConnector.RemoveConnection(index);
+
             Int32Collection indices = polylineConnector.ObjectIndices.Clone();
 
             for (int i = 0; i < indices.Count; i++)
             {
-                // Attached indices at or after the removed position move down by one to keep
-                // pointing at the same points.
+                // Attached indices after the removed position move down by one to keep pointing
+                // at the same points.
                 if (indices[i] >= index)
                 {
                     indices[i] = indices[i] = indices[i] - 1;
@@ -649,7 +652,7 @@ namespace Aurora.ConnectableObjects
                     x = (rect1.X - rect.X);
                     y = (rect1.Y - rect.Y);
                     MoveRelative(x, y);
-                    SizeRelative(rect1.X, rect1.Y, rect1.Width, rect1.Height, rect);
+                    SizeRelative(rect.X, rect.Y, rect1.Width, rect1.Height, rect);
                     break;
             }
 

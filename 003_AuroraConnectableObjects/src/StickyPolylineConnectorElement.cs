@@ -407,7 +407,8 @@ namespace Aurora.ConnectableObjects
 
 
         /// <summary>
-        /// Connection indices above the removed point shift down by one.
+        /// The removed point's own connection is dropped, and connection indices above it shift
+        /// down by one.
         /// </summary>
         void deletePoint_Click(object sender, RoutedEventArgs e)
         {
@@ -415,6 +416,7 @@ namespace Aurora.ConnectableObjects
             var points = Points;
             points.RemoveAt(index);
             this.Points = points;
+            this.polylineConnector.RemoveConnection(index);
             Int32Collection intCol = this.polylineConnector.ObjectIndices.Clone();
             for (int i = 0; i < intCol.Count; i++)
             {
@@ -667,7 +669,7 @@ namespace Aurora.ConnectableObjects
                     x = currentRect.X - rect.X;
                     y = currentRect.Y - rect.Y;
                     MoveRelative(x, y);
-                    SizeRelative(currentRect.X, currentRect.Y, currentRect.Width, currentRect.Height, rect);
+                    SizeRelative(rect.X, rect.Y, currentRect.Width, currentRect.Height, rect);
                     break;
             }
             base.SetLayout(type, rect);

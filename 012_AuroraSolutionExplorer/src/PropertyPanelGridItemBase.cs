@@ -946,12 +946,12 @@ namespace Aurora.SolutionExplorer
     /// </summary>
     public class BitmapEffectGridItem : PropertyPanelGridItemBase
     {
+        protected ComboBox _comboBox = new ComboBox();
         /// <summary>
-        /// The combo box is static, so every BitmapEffectGridItem shares one control. Each
-        /// constructor adds another SelectionChanged handler to it, and Dispose removes only this
-        /// instance's handler.
+        /// Stays false until LoadComboBox has filled the list, and while PropertyValueChanged
+        /// shows a value, so a selection made by the code does not replace the effect.
         /// </summary>
-        protected static ComboBox _comboBox = new ComboBox();
+        private bool _loaded = false;
 
         public BitmapEffectGridItem(MemberInfo memberInfo, object selectedObject)
             : base(memberInfo, selectedObject)
@@ -982,8 +982,7 @@ namespace Aurora.SolutionExplorer
         protected override void OnRowNumberSet()
         {
             base.OnRowNumberSet();
-            // The items are loaded only once, because the shared combo box keeps them across
-            // instances.
+            // The items are loaded only once for this combo box.
             if (_comboBox.Items.Count == 0)
             {
                 LoadComboBox();
@@ -999,6 +998,8 @@ namespace Aurora.SolutionExplorer
         {
             try
             {
+                if (!_loaded) return;
+                _loaded = false;
                 // The same selection is applied once for each item in the list. When the list is
                 // empty, nothing is selected.
                 foreach (Object obj in _comboBox.Items)
@@ -1023,6 +1024,7 @@ namespace Aurora.SolutionExplorer
                 }
             }
             catch { }
+            _loaded = true;
         }
 
         private void LoadComboBox()
@@ -1049,6 +1051,7 @@ namespace Aurora.SolutionExplorer
                     _comboBox.SelectedIndex = 3;
                 }
             }
+            _loaded = true;
         }
 
         private void AddComboBoxItem(Type effect, string Name)
@@ -1065,6 +1068,7 @@ namespace Aurora.SolutionExplorer
         {
             try
             {
+                if (!_loaded) return;
                 // Each label's Tag holds the effect type. A null Tag, which is the "None" item,
                 // clears the value. Any other item creates a new instance with default settings.
                 Label label = e.AddedItems[0] as Label;

@@ -11,9 +11,9 @@ namespace Aurora.Common.Adorners
         public MouseEventArgs MouseEvents;
         public double DeltaX;
         public double DeltaY;
-        private bool Cancel;
+        public bool Cancel;
 
-        private FocusPointMovingEventArgs(MouseEventArgs e, double deltaX, double deltaY, ref bool bCancel)
+        public FocusPointMovingEventArgs(MouseEventArgs e, double deltaX, double deltaY, bool bCancel)
         {
             MouseEvents = e;
             DeltaX = deltaX;

@@ -552,7 +552,7 @@ namespace Aurora.Common.Elements
             moveX = oldRect.X - rect.X;
             moveY = oldRect.Y - rect.Y;
             MoveRelative(moveX, moveY);
-            SizeRelative(oldRect.X, oldRect.Y, oldRect.Width, oldRect.Height, rect);
+            SizeRelative(rect.X, rect.Y, oldRect.Width, oldRect.Height, rect);
             break;
           }
       }

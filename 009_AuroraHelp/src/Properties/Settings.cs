@@ -21,16 +21,16 @@ namespace AuroraHelp.Properties
 
                     // This is checked again under the lock so that two threads arriving together
                     // create only one instance.
-                    if (m_Value == null)
+                    try
                     {
-                        try
+                        if (m_Value == null)
                         {
                             m_Value = new Settings();
                         }
-                        finally
-                        {
-                            System.Threading.Monitor.Exit(m_SyncObject);
-                        }
+                    }
+                    finally
+                    {
+                        System.Threading.Monitor.Exit(m_SyncObject);
                     }
                 }
 

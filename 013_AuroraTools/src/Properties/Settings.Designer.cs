@@ -12,13 +12,13 @@ namespace Aurora.Tools.Properties {
             get {
                 if (m_Value == null) {
                     global::System.Threading.Monitor.Enter(m_SyncObject);
-                    if (m_Value == null) {
-                        try {
+                    try {
+                        if (m_Value == null) {
                             m_Value = new Settings();
                         }
-                        finally {
-                            global::System.Threading.Monitor.Exit(m_SyncObject);											
-                        }
+                    }
+                    finally {
+                        global::System.Threading.Monitor.Exit(m_SyncObject);
                     }
                 }
                 return m_Value;

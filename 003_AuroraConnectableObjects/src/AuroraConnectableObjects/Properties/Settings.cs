@@ -16,16 +16,16 @@ namespace AuroraConnectableObjects.Properties
                     // The second null check inside the lock keeps two threads from both creating
                     // an instance.
                     System.Threading.Monitor.Enter(m_SyncObject);
-                    if ((m_Value == null))
+                    try
                     {
-                        try
+                        if ((m_Value == null))
                         {
                             m_Value = new Settings();
                         }
-                        finally
-                        {
-                            System.Threading.Monitor.Exit(m_SyncObject);
-                        }
+                    }
+                    finally
+                    {
+                        System.Threading.Monitor.Exit(m_SyncObject);
                     }
                 }
                 return m_Value;

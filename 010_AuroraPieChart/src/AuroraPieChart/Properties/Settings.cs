@@ -15,15 +15,13 @@ namespace AuroraPieChart.Properties {
                 // it, so concurrent first readers share one Settings.
                 if (m_Value is null) {
                     global::System.Threading.Monitor.Enter(m_SyncObject);
-                    if (m_Value is null) {
-                        try {
+                    try {
+                        if (m_Value is null) {
                             m_Value = new Settings();
                         }
-                        finally {
-                            // The lock is released only on the path that created the instance,
-                            // inside this finally.
-                            global::System.Threading.Monitor.Exit(m_SyncObject);
-                        }
+                    }
+                    finally {
+                        global::System.Threading.Monitor.Exit(m_SyncObject);
                     }
                 }
                 return m_Value;
